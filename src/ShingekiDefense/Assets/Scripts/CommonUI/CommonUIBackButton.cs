@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CommonUIBackButton : MonoBehaviour {
+	public GameObject prefUIBackButton;
+	private UISetupObject m_UISetupBackButton;
+
+	public void Init (UnityEngine.Events.UnityAction callback) {	
+		GameObject obj = Util.Instantiate( prefUIBackButton, transform, false );
+		m_UISetupBackButton = obj.GetComponent<UISetupObject>();
+		m_UISetupBackButton.button.onClick = delegate(string value){
+			callback.Invoke();		
+		};
+	}
+}
