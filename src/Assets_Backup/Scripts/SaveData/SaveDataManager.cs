@@ -141,9 +141,9 @@ public class SaveDataManager : Singleton<SaveDataManager>
         {
             using (CryptoStream crypt = new CryptoStream(memory, aes.CreateDecryptor(), CryptoStreamMode.Read))
             {
-                byte[] jsonBytes = new byte[data.Length];
-                crypt.Read(jsonBytes, 0, jsonBytes.Length);
-                json = Encoding.UTF8.GetString(jsonBytes).Trim('\0');
+                MemoryStream plain = new MemoryStream();
+                crypt.CopyTo(plain);
+                json = Encoding.UTF8.GetString(plain.ToArray());
             }
         }
     }

@@ -334,6 +334,9 @@ public class StageMain : Singleton<StageMain>
             case "no":
                 GameSceneManager.LoadSceneAsyncFadeOut(GameSceneManager.GameSceneType.Home);
                 break;
+            case "shop":
+                OpenHomeMenuShop();
+                break;
         }
     }
 

@@ -105,7 +105,7 @@ public class HomeMenuParty : MonoBehaviour
 		}
 
 		m_DragSrcThumbnail.gameObject.SetActive( true );
-		m_DragSrcThumbnail.Init( id );
+		m_DragSrcThumbnail.Init( id, null );
 		m_DragSrcThumbnail.SetTextDetail( CommonUIUnitThumbnail.Detail.None );
 		m_DragSrcThumbnail.SetEnableHoldDetailMessage( false );
 

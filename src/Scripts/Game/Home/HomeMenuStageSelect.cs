@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using DG.Tweening;
 
 [RequireComponent(typeof(HomeMenuTransition))]
 public class HomeMenuStageSelect : MonoBehaviour
@@ -21,7 +20,7 @@ public class HomeMenuStageSelect : MonoBehaviour
 	private int						m_CurrentStage;
 	private RectTransform			m_Bg;
 	private List< RectTransform >	m_BtnRectList;
-	private StageSelectWindow		m_Window;
+	private HomeUIStageConfirmWindow	m_Window;
 	private StageSelectCharaIcon	m_Chara;
 
 	void Awake()
@@ -37,7 +36,7 @@ public class HomeMenuStageSelect : MonoBehaviour
 
 		// タッチボタン生成
 		m_BtnRectList	= new List< RectTransform >();
-		m_Window		= CreateUIObject( m_WindowPref ).GetComponent< StageSelectWindow >();
+		m_Window		= CreateUIObject( m_WindowPref ).GetComponent< HomeUIStageConfirmWindow >();
 		m_Bg			= selectUI.root.transform.Find( "null/scrollbg" ).gameObject.GetComponent< RectTransform >();
 
 		// キャラアイコン生成
@@ -129,7 +128,7 @@ public class HomeMenuStageSelect : MonoBehaviour
 		}
 		else
 		{
-			m_Window.Close( null );
+			m_Window.Close();
 		}
 	}
 }
