@@ -25,66 +25,47 @@ namespace UnityEngine
 	{
 		double t0 = Time.now;
 		string state = "";
-		readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		public float speed = 1;
+		readonly Dictionary<string, float> values = new Dictionary<string, float>();
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0) { state = stateName; t0 = Time.now - normalizedTime * .5; }
 		public void SetTrigger(string name) { state = name; t0 = Time.now; }
-		public void ResetTrigger(string name) { }
 		public void SetFloat(string name, float value) => values[name] = value;
-		public float GetFloat(string name) => values.TryGetValue(name, out var v) ? (float)v : 0;
-		public void SetBool(string name, bool value) => values[name] = value;
-		public void SetInteger(string name, int value) => values[name] = value;
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = (float)((Time.now - t0) * speed / .5), name = state };
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = (float)((Time.now - t0) / .5) };
 	}
-	public struct AnimatorStateInfo
-	{
-		internal string name;
-		public float normalizedTime;
-		public bool IsName(string n) => n == name;
-	}
+	public struct AnimatorStateInfo { public float normalizedTime; }
 
 	public class Renderer : Behaviour
 	{
 		public Vector2 size = Vector2.one;
-		public int sortingOrder;
 		public Bounds bounds { get { var s = transform.lossyScale; return new Bounds(transform.position, new Vector3(Math.Abs(s.x * size.x), Math.Abs(s.y * size.y), 0)); } }
 	}
 	public class SpriteRenderer : Renderer
 	{
 		public Color color = Color.white;
 		public Sprite sprite;
-		public bool flipX;
 	}
 
 	// Nothing is heard; a clip "plays" for its length (1 s) unless it loops.
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1;
-		public bool loop, mute, playOnAwake;
+		public float volume = 1;
+		public bool loop;
 		double end = -1;
 		public bool isPlaying => end >= 0 && (loop || Time.unow < end);
 		public void Play() => end = Time.unow + (clip ? clip.length : 0);
 		public void Stop() => end = -1;
-		public void Pause() => end = -1;
 		public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
 	}
 
 	public struct LayerMask
 	{
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "PlayerDamage", "EnemyDamage", "PlayerAttack", "EnemyAttack", "Player", "Enemy" };
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		public static int NameToLayer(string name) => Array.IndexOf(names, name);
-		public static int GetMask(params string[] layers) => layers.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
 	}
 
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset;
-		public bool isTrigger;
 		internal virtual Vector2 Size => Vector2.zero;
 		public Bounds bounds
 		{
@@ -114,21 +95,14 @@ namespace UnityEngine
 		}
 		public static Collider2D[] OverlapPointAll(Vector2 p, int layerMask = -1) => OverlapAreaAll(p, p, layerMask);
 		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = -1) => OverlapAreaAll(point - size * .5f, point + size * .5f, layerMask);
-		public static Collider2D OverlapPoint(Vector2 p, int layerMask = -1) => OverlapPointAll(p, layerMask).FirstOrDefault();
 	}
 
 	public class Rigidbody2D : Component
 	{
-		public bool simulated = true, isKinematic;
-		public Vector2 velocity;
-		public float gravityScale = 1;
+		public bool simulated = true;
 	}
 
-	public class Canvas : Behaviour
-	{
-		public int sortingOrder;
-		public Camera worldCamera;
-	}
+	public class Canvas : Behaviour { }
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1;

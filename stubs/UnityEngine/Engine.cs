@@ -245,11 +245,11 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId, tapCount;
-		public Vector2 position, deltaPosition;
+		public int tapCount;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
-	public enum KeyCode { None, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { None, Escape = 27 }
 
 	public static class Input
 	{
@@ -276,7 +276,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; }
 		public static int targetFrameRate;
 		public static string bundleIdentifier => "jp.hokansenki.game";
-		public static bool isEditor => false;
 		public static string persistentDataPath
 		{
 			get { Directory.CreateDirectory(data); return data; }

@@ -49,15 +49,6 @@ namespace UnityEngine
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go) Engine.kept.Add(go.transform.root.gameObject);
 		}
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (var r in Engine.roots.ToArray())
-			{
-				var c = typeof(T) == typeof(GameObject) ? (object)r : r.GetComponentInChildren(typeof(T), false);
-				if (c != null) return (T)c;
-			}
-			return null;
-		}
 	}
 
 	public sealed class GameObject : Object
@@ -67,11 +58,9 @@ namespace UnityEngine
 		internal bool active = true, asset;
 		internal Prefab.Def def;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { Engine.roots.Add(this); }
-		public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool rect)
 		{
 			this.name = name;
@@ -86,7 +75,6 @@ namespace UnityEngine
 		public bool activeInHierarchy => !destroyed && active && (tr.p == null ? !asset : tr.p.go.activeInHierarchy);
 		internal bool ActiveChain => active && (tr.p == null || tr.p.go.ActiveChain);
 		internal bool IsAsset => tr.root.go.asset;
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -138,12 +126,6 @@ namespace UnityEngine
 			foreach (var k in tr.kids.ToArray())
 				foreach (var g in k.go.Walk(includeInactive)) yield return g;
 		}
-		public static GameObject Find(string name)
-		{
-			foreach (var r in Engine.roots.ToArray())
-				foreach (var g in r.Walk(false)) if (g.name == name) return g;
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -152,7 +134,6 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go.tr;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag => go.tag;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -180,21 +161,11 @@ namespace UnityEngine
 	public class Coroutine : YieldInstruction { internal bool done; }
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, onEnabled;
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
-		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-		public void StopAllCoroutines() { foreach (var r in Engine.routines) if (r.owner == this) r.handle.done = true; }
-		public void Invoke(string method, float time) => Engine.StartRoutine(this, Later(method, time));
-		IEnumerator Later(string method, float time)
-		{
-			yield return new WaitForSeconds(time);
-			GetType().GetMethod(method, Engine.AnyInstance)?.Invoke(this, null);
-		}
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -247,8 +218,6 @@ namespace UnityEngine
 			p = parent;
 			if (p != null) p.kids.Add(this); else if (!go.asset && !go.destroyed) Engine.roots.Add(go);
 		}
-		List<Transform> Siblings => p != null ? p.kids : null;
-		public int GetSiblingIndex() => p != null ? p.kids.IndexOf(this) : Engine.roots.IndexOf(go);
 		public void SetSiblingIndex(int i)
 		{
 			if (p == null) { Engine.roots.Remove(go); Engine.roots.Insert(Math.Clamp(i, 0, Engine.roots.Count), go); return; }
@@ -256,8 +225,6 @@ namespace UnityEngine
 			p.kids.Insert(Math.Clamp(i, 0, p.kids.Count), this);
 		}
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public bool IsChildOf(Transform t) => this == t || p != null && p.IsChildOf(t);
 
 		public Transform Find(string path)
 		{

@@ -174,9 +174,8 @@ namespace UnityEngine
 			plain.Serialize(w, obj);
 			return w.ToString();
 		}
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-		public static object FromJson(string json, Type type) => JToken.Parse(json).ToObject(type, plain);
-		public static void FromJsonOverwrite(string json, object target) => plain.Populate(new StringReader(json), target);
+		public static T FromJson<T>(string json) => JToken.Parse(json).ToObject<T>(plain);
+
 
 		internal static JsonSerializer Serializer(JsonConverter refs)
 		{

@@ -132,7 +132,6 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static bool IsReady() => true;
-		public static bool IsReady(string placementId) => true;
 		public static void Show(string placementId, ShowOptions options) => Engine.later.Add(() => options?.resultCallback?.Invoke(ShowResult.Finished));
 	}
 }
@@ -144,7 +143,6 @@ namespace UnityEngine
 	{
 		internal string kind;
 		internal AndroidJavaObject() { }
-		public AndroidJavaObject(string className, params object[] args) => throw new Exception("java.lang.ClassNotFoundException: " + className);
 		public T Call<T>(string method, params object[] args)
 		{
 			if (kind == "activity" && method == "getExternalFilesDir" && typeof(T) == typeof(AndroidJavaObject))

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 	}
@@ -21,7 +20,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
 	}
@@ -38,12 +36,10 @@ namespace UnityEngine.EventSystems
 	}
 	public class PointerEventData : BaseEventData
 	{
-		public Vector2 position, delta;
-		public GameObject pointerEnter, pointerPress;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Scroll, InitializePotentialDrag, BeginDrag, EndDrag }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -67,14 +63,9 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 	public class Text : Graphic { public string text = ""; }
-	public class Image : Graphic
-	{
-		public Sprite sprite;
-		public float fillAmount = 1;
-	}
+	public class Image : Graphic { public Sprite sprite; }
 
 	public class Selectable : UIBehaviour { public bool interactable = true; }
 	public class Button : Selectable
@@ -87,7 +78,6 @@ namespace UnityEngine.UI
 	{
 		float v;
 		public float minValue, maxValue = 1;
-		public bool wholeNumbers;
 		public SliderEvent onValueChanged = new SliderEvent();
 		public class SliderEvent : UnityEvent<float> { }
 		public float value
@@ -95,7 +85,7 @@ namespace UnityEngine.UI
 			get => v;
 			set
 			{
-				var n = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
+				var n = Mathf.Clamp(value, minValue, maxValue);
 				if (n == v) return;
 				v = n;
 				onValueChanged.Invoke(n);
@@ -112,10 +102,8 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		public RectTransform content;
-		public bool horizontal = true, vertical = true;
 		public Vector2 normalizedPosition;
 		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
 		public void OnInitializePotentialDrag(PointerEventData eventData) { }
 		public void OnBeginDrag(PointerEventData eventData) { }
 		public void OnDrag(PointerEventData eventData) { }
