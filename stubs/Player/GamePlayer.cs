@@ -40,7 +40,7 @@ public class GamePlayer
 		string arg = a.Length > 1 ? string.Join(" ", a.Skip(1)) : null;
 		switch (a[0])
 		{
-			case "wait": Run((int)Math.Round((arg == null ? 1 : Num(arg)) * 60)); return Ended ? "the game quit" : "";
+			case "wait": return Run((int)Math.Round((arg == null ? 1 : Num(arg)) * 60));
 			case "show": return Show();
 			case "tap": return Tap(arg);
 			case "press": return Press(arg);
@@ -49,13 +49,12 @@ public class GamePlayer
 			case "touch":
 				touchPos = a.Length > 2 ? new Vector2(Num(a[1]), Num(a[2])) : new Vector2(Screen.width / 2, Screen.height / 2);
 				Touch(TouchPhase.Began); Run(1);
-				Touch(TouchPhase.Ended); Run(1);
-				return "";
+				Touch(TouchPhase.Ended); return Run(1);
 			case "slide":
 				var s = Find<Slider>(a.Length > 2 ? a[1] : null);
 				if (s == null) return "no slider " + (a.Length > 1 ? a[1] : "");
 				return Safe(() => s.value = Num(a[2]));
-			case "back": Engine.KeysDown.Add(KeyCode.Escape); Run(1); return "";
+			case "back": Engine.KeysDown.Add(KeyCode.Escape); return Run(1);
 			case "focus":
 				foreach (var v in new[] { false, true }) foreach (var mb in Live<MonoBehaviour>()) Engine.Send(mb, "OnApplicationFocus", v);
 				return "";
@@ -66,7 +65,7 @@ public class GamePlayer
 
 	static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-	void Run(int frames)
+	string Run(int frames)
 	{
 		for (int i = 0; i < frames && !Ended; i++)
 		{
@@ -74,6 +73,7 @@ public class GamePlayer
 			Engine.Frame();
 			Ended = Engine.QuitRequested;
 		}
+		return Ended ? "the game quit" : "";
 	}
 
 	void Touch(TouchPhase phase)
@@ -136,6 +136,7 @@ public class GamePlayer
 		{
 			foreach (var t in g.GetComponents<Text>())
 				if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.Append("  ").Append(t.text.Replace("\r", "").Replace('\n', ' ')).Append('\n');
+			foreach (var s in g.GetComponents<Slider>()) sb.Append("  <").Append(s.name).Append(' ').Append(s.value.ToString("0.##", CultureInfo.InvariantCulture)).Append(">\n");
 			foreach (var x in buttons.Where(x => x.b.gameObject == g))
 			{
 				var r = Reason(x.b);
@@ -145,11 +146,12 @@ public class GamePlayer
 		return sb.ToString();
 	}
 
-	// By exact handle ("ok#2") or by bare handle: the topmost (last drawn).
+	// By exact handle ("ok#2") or by bare handle: the topmost (last drawn) that a touch reaches.
 	static Button FindButton(string name)
 	{
 		var l = Buttons();
-		return l.FirstOrDefault(x => x.handle == name).b ?? l.LastOrDefault(x => x.bare == name).b;
+		return l.FirstOrDefault(x => x.handle == name).b ?? l.LastOrDefault(x => x.bare == name && Reason(x.b)?.StartsWith("a CanvasGroup") != true).b
+			?? l.LastOrDefault(x => x.bare == name).b;
 	}
 
 	static T Find<T>(string name) where T : Component
@@ -217,8 +219,7 @@ public class GamePlayer
 		touchPos = ScreenPos(g);
 		Touch(TouchPhase.Moved);
 		var r = Safe(() => { Raise(over, EventTriggerType.PointerExit); over = g; Raise(g, EventTriggerType.PointerEnter); });
-		Run(1);
-		return r;
+		return r + Run(1);
 	}
 
 	string Release()
@@ -237,7 +238,6 @@ public class GamePlayer
 			Raise(over, EventTriggerType.PointerExit);
 		});
 		pressed = over = null;
-		Run(1);
-		return r;
+		return r + Run(1);
 	}
 }

@@ -73,7 +73,7 @@ namespace UnityEngine
 				else if (loading.allowSceneActivation) { var op = loading; loading = null; LoadScene(op.scene); op.progress = 1; op.isDone = true; }
 			}
 			foreach (var mb in Live()) if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
-			for (acc += Time.deltaTime; acc >= Time.fixedDeltaTime - 1e-6; acc -= Time.fixedDeltaTime)
+			for (acc += Time.timeScale / 60.0; acc >= Time.fixedDeltaTime - 1e-6; acc -= Time.fixedDeltaTime)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
 				inFixed = true;

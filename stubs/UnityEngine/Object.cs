@@ -19,7 +19,6 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Object u ? this == u : o == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => $"{name} ({GetType().Name})";
-		public int GetInstanceID() => base.GetHashCode();
 
 		public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, null);
@@ -43,7 +42,6 @@ namespace UnityEngine
 			if (Dead(obj)) return;
 			if (t <= 0) Engine.endDestroy.Add(obj); else Engine.timedDestroy.Add((obj, Time.now + t));
 		}
-		public static void DestroyImmediate(Object obj) { if (!Dead(obj)) Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -59,7 +57,6 @@ namespace UnityEngine
 		internal Prefab.Def def;
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { Engine.roots.Add(this); }
 		internal GameObject(string name, bool rect)
 		{
@@ -74,7 +71,6 @@ namespace UnityEngine
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && (tr.p == null ? !asset : tr.p.go.activeInHierarchy);
 		internal bool ActiveChain => active && (tr.p == null || tr.p.go.ActiveChain);
-		internal bool IsAsset => tr.root.go.asset;
 
 		public void SetActive(bool value)
 		{
@@ -108,8 +104,8 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type t) => comps.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
-		public T[] GetComponents<T>() => comps.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+		public Component GetComponent(Type t) => comps.FirstOrDefault(t.IsInstanceOfType);
+		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		public Component GetComponentInChildren(Type t, bool includeInactive) => Walk(includeInactive).Select(g => g.GetComponent(t)).FirstOrDefault(c => c != null);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Walk(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
@@ -185,7 +181,7 @@ namespace UnityEngine
 			destroyed = true;
 		}
 
-		public Transform parent { get => p; set => SetParent(value, true); }
+		public Transform parent => p;
 		public Transform root => p == null ? this : p.root;
 		public int childCount => kids.Count;
 		public Transform GetChild(int i) => kids[i];
@@ -193,7 +189,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get => lp; set => lp = value; }
 		public Vector3 localScale { get => ls; set => ls = value; }
 		public Quaternion localRotation { get => lr; set => lr = value; }
-		public Quaternion rotation { get => lr; set => lr = value; }
 		public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
 		public Vector3 position
 		{

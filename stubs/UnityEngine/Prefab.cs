@@ -96,7 +96,7 @@ namespace UnityEngine
 			{
 				if (prop.Name == "type") continue;
 				var f = JsonUtility.Fields(c.GetType()).FirstOrDefault(x => x.Name == prop.Name);
-				var pi = f == null && c.GetType().Assembly == typeof(Prefab).Assembly ? c.GetType().GetProperty(prop.Name) : null;
+				var pi = f == null && (c.GetType().Assembly == typeof(Prefab).Assembly || prop.Name == "enabled") ? c.GetType().GetProperty(prop.Name) : null;
 				var ft = f?.FieldType ?? pi?.PropertyType;
 				if (ft == null) { Debug.LogError($"{c.GetType().Name} has no serialized field {prop.Name}"); continue; }
 				var v = prop.Value.ToObject(ft, ser);

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class SaveTests
+{
+	static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
+
+	static string Json() => JsonUtility.ToJson(SaveDataManager.GetSaveData());
+
+	// Every part of the save changed as play changes it.
+	static void PlayALittle(SaveData s)
+	{
+		s.exp = 1234;
+		s.gold = 567;
+		s.volumeBGM = 0.25f;
+		s.volumeSE = 0.5f;
+		s.UseStamina(3);
+		s.SetAdsWait();
+		s.GetTower().Levelup(SaveData.Tower.Type.Attack);
+		s.gachaResultList.AddRange(new[] { 5, 7 });
+		s.GetUnit(2).Unlock();
+		s.GetUnit(2).Levelup();
+		s.GetUnit(2).Powerup();
+		s.GetCurrentParty().SetUnitID(1, 2);
+		s.ChangePartyIndexNext();
+		s.GetCurrentParty().SetUnitID(4, 2);
+		s.ClearStage(1, SaveData.Stage.Eval.B);
+		s.PlayStage(2);
+		s.GetStory(MasterDBManager.GetStoryMastList()[0].id).SetEnd();
+		s.GetEnemy(3).Open();
+		s.GetTutorial().AddProgress();
+	}
+
+	[Fact]
+	public void ProgressIsReadBackWholeAtTheNextStart()
+	{
+		string dir = NewDir();
+		GamePlayer p = Play.Boot(dir);
+		string fresh = Json();
+		PlayALittle(SaveDataManager.GetSaveData());
+		SaveDataManager.Save();
+		string saved = Json();
+		p.Do("quit");
+
+		p = Play.Boot(dir);
+		Assert.Equal(saved, Json());
+		// every part took part (the area never changes; debug data has no caller)
+		JObject before = JObject.Parse(fresh), after = JObject.Parse(saved);
+		foreach (JProperty part in before.Properties())
+		{
+			if (part.Name != "m_CurrAreaID" && part.Name != "m_DebugData")
+			{
+				Assert.False(JToken.DeepEquals(part.Value, after[part.Name]), part.Name);
+			}
+		}
+		// Unity's rules: fields only, and Unit(int) does not run while loading (its cached cost stays 0)
+		Assert.DoesNotContain("\"gold\"", saved);
+		Assert.DoesNotContain("m_Cost", saved);
+		Assert.All(JsonUtility.FromJson<SaveData>(saved).GetUnitListIncludeClosed(), u => Assert.Equal(0, u.cost));
+
+		foreach (string line in new[] { "wait 2", "tap demo", "wait 2", "tap title", "wait 3" })
+		{
+			p.Do(line);
+		}
+		string home = p.Do("show");
+		Assert.Matches(@"\[gold\][^\n]*\n  567\n", home);
+	}
+
+	[Fact]
+	public void ASaveInTheOldFolderIsTakenOverOnlyWhileTheNewPlaceHasNone()
+	{
+		string old = NewDir();
+		Play.Boot(old);
+		PlayALittle(SaveDataManager.GetSaveData());
+		SaveDataManager.Save();
+		string saved = Json();
+
+		string dir = NewDir();
+		Directory.CreateDirectory(Path.Combine(dir, "external"));
+		File.Copy(Path.Combine(old, "save.dat"), Path.Combine(dir, "external", "save.dat"));
+		Play.Boot(dir);
+		Assert.Equal(saved, Json());
+		Assert.True(File.Exists(Path.Combine(dir, "save.dat")));
+
+		SaveDataManager.GetSaveData().gold = 1;
+		SaveDataManager.Save();
+		Play.Boot(dir);
+		Assert.Equal(1, SaveDataManager.GetSaveData().gold);
+	}
+
+	[Fact]
+	public void PurchasesAreDeclinedUntilTheStorePays()
+	{
+		string dir = NewDir();
+		GamePlayer p = Play.Home(dir);
+		var results = new List<bool>();
+		IAPManager.ProductID unit11 = IAPManager.GetProductIDFromUnitID(11);
+		IAPManager.Purchase(unit11, results.Add);
+		p.Do("wait 0.1");
+		Assert.Equal(new[] { false }, results);
+		Assert.False(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
+
+		TestStore.Pays = true;
+		IAPManager.Purchase(unit11, results.Add);
+		p.Do("wait 0.1");
+		IAPManager.Purchase(IAPManager.ProductID.Max, results.Add);
+		p.Do("wait 0.1");
+		Assert.Equal(new[] { false, true, true }, results);
+		Play.Boot(dir);
+		Assert.True(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
+	}
+}
