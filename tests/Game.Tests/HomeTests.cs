@@ -88,9 +88,7 @@ static class HomePlay
 
 	public static GamePlayer Home(Action<SaveData> setup, string dir = null, string platform = "Android")
 	{
-		// HomeMain's startup menu is static: another test may have left it
-		HomeMain.SetStartupMenuDefaultSetting();
-		var p = new GamePlayer(dir ?? NewDir(), platform);
+		var p = Play.Boot(dir, platform);
 		p.Do("wait 2");
 		setup?.Invoke(SaveDataManager.GetSaveData());
 		foreach (string line in new[] { "tap demo", "wait 2", "tap title", "wait 3" })

@@ -3,10 +3,12 @@ using System.IO;
 // Starts the game through the console player, as a user would.
 static class Play
 {
-	public static GamePlayer Boot(string dataDir = null)
+	public static GamePlayer Boot(string dataDir = null, string platform = "Android")
 	{
 		dataDir ??= Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
-		return new GamePlayer(dataDir);
+		// a new run of the game: HomeMain's static start menu is as at launch
+		HomeMain.SetStartupMenuDefaultSetting();
+		return new GamePlayer(dataDir, platform);
 	}
 
 	// Boot -> Demo -> Title -> Home

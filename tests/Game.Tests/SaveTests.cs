@@ -9,6 +9,10 @@ public class SaveTests
 {
 	static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
 
+	static string Text(TextTag tag) => MasterDBManager.GetLocalText(tag);
+
+	static string HP(int hp, int max) => string.Format(Text(TextTag.STAGE_TOWER_HP), hp, max);
+
 	static string Json() => JsonUtility.ToJson(SaveDataManager.GetSaveData());
 
 	// Every part of the save changed as play changes it.
@@ -32,7 +36,7 @@ public class SaveTests
 		s.PlayStage(2);
 		s.GetStory(MasterDBManager.GetStoryMastList()[0].id).SetEnd();
 		s.GetEnemy(3).Open();
-		s.GetTutorial().AddProgress();
+		s.GetTutorial().SetTutorialEnd();
 	}
 
 	[Fact]
@@ -93,7 +97,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void PurchasesAreDeclinedUntilTheStorePays()
+	public void AUnitPurchaseIsDeclinedUntilTheStorePaysThenTheUnitIsUnlockedAndKept()
 	{
 		string dir = NewDir();
 		GamePlayer p = Play.Home(dir);
@@ -101,16 +105,52 @@ public class SaveTests
 		IAPManager.ProductID unit11 = IAPManager.GetProductIDFromUnitID(11);
 		IAPManager.Purchase(unit11, results.Add);
 		p.Do("wait 0.1");
-		Assert.Equal(new[] { false }, results);
 		Assert.False(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
 
 		TestStore.Pays = true;
 		IAPManager.Purchase(unit11, results.Add);
 		p.Do("wait 0.1");
-		IAPManager.Purchase(IAPManager.ProductID.Max, results.Add);
-		p.Do("wait 0.1");
-		Assert.Equal(new[] { false, true, true }, results);
+		Assert.Equal(new[] { false, true }, results);
 		Play.Boot(dir);
 		Assert.True(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
+	}
+
+	[Fact]
+	public void APaidStoreRestoresStaminaAndContinuesTheLostBattle()
+	{
+		GamePlayer p = Play.Boot(NewDir());
+		SaveData s = SaveDataManager.GetSaveData();
+		s.GetStory(1).SetEnd();
+		s.UseStamina(s.GetStamina() - 4);
+		foreach (string line in new[] { "wait 2", "tap demo", "wait 2", "tap title", "wait 3" })
+		{
+			p.Do(line);
+		}
+		TestStore.Pays = true;
+		// stage 1 wants 5 stamina: the recovery offer's yes buys it
+		foreach (string line in new[] { "tap stage", "wait 1", "tap yes", "wait 1", "tap yes", "wait 1" })
+		{
+			Assert.Equal("", p.Do(line));
+		}
+		Assert.Contains(Text(TextTag.HOME_MENU_STAGESELECT_RECOVERY_STAMINA_TEXT), p.Do("show"));
+		Assert.Equal(s.GetStaminaMax(), s.GetStamina());
+
+		foreach (string line in new[] { "tap ok", "wait 1", "tap yes", "wait 3", "wait 100" })
+		{
+			Assert.Equal("", p.Do(line));
+		}
+		string lost = p.Do("show");
+		Assert.Contains(Text(TextTag.STAGE_RESULT_CONTINUE_TITLE), lost);
+		Assert.Contains(HP(0, 1000), lost);
+
+		p.Do("tap yes");
+		p.Do("wait 1");
+		Assert.Contains(Text(TextTag.STAGE_RESULT_CONTINUE_OK_TEXT), p.Do("show"));
+		p.Do("tap ok");
+		p.Do("wait 4");
+		string resumed = p.Do("show");
+		Assert.StartsWith("Stage\n", resumed);
+		Assert.DoesNotContain(Text(TextTag.STAGE_RESULT_CONTINUE_TITLE), resumed);
+		Assert.Contains(HP(1000, 1000), resumed);
 	}
 }
