@@ -51,7 +51,7 @@ public class GachaShopOptionTests
 		p.Do("tap ok");
 		string screen = HomePlay.Tap(p, "ok", "2");
 		Assert.Contains(StageUtil.GetTextPlayerUnitName(2), screen);
-		Assert.Contains("  [exp#1] (can't tap: not interactable)\n", screen);
+		Assert.Contains("  [exp] (can't tap: not interactable)\n", screen);
 		HomePlay.Tap(p, "ok");
 		Assert.True(SaveDataManager.GetSaveData().GetUnit(2).IsUnlock());
 
