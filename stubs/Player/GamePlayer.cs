@@ -82,10 +82,10 @@ public class GamePlayer
 		Engine.Touches.Add(new UnityEngine.Touch { position = touchPos, phase = phase, tapCount = 1 });
 	}
 
-	// Active objects in hierarchy order, less those under a CanvasGroup faded out.
+	// Active objects in hierarchy order.
 	static IEnumerable<GameObject> Walk(GameObject g)
 	{
-		if (!g || !g.activeSelf || g.GetComponents<CanvasGroup>().Any(c => c.enabled && c.alpha <= 0)) yield break;
+		if (!g || !g.activeSelf) yield break;
 		yield return g;
 		foreach (Transform k in g.transform) foreach (var x in Walk(k.gameObject)) yield return x;
 	}

@@ -50,9 +50,6 @@ public class HomeFooter : MonoBehaviour
 	private Button[] m_Button;
 	private GameObject m_New;
 
-	private bool m_IsVisible = true;
-	private bool m_IsBlocksRaycasts = true;
-
 	public void Init(UnityAction<string> onClick)
 	{
 		m_CanvasGroup = gameObject.GetComponent<CanvasGroup>();
@@ -91,25 +88,16 @@ public class HomeFooter : MonoBehaviour
 
 	public void SetVisible(bool tf)
 	{
-		m_IsVisible = tf;
-		UpdateCanvasGroup();
+		gameObject.SetActive(tf);
 	}
 
 	public bool IsVisible()
 	{
-		return m_IsVisible;
+		return gameObject.activeSelf;
 	}
 
 	public void SetBlocksRaycasts(bool tf)
 	{
-		m_IsBlocksRaycasts = tf;
-		UpdateCanvasGroup();
-	}
-
-	// 非表示の間は触れない
-	private void UpdateCanvasGroup()
-	{
-		m_CanvasGroup.alpha = m_IsVisible ? 1f : 0f;
-		m_CanvasGroup.blocksRaycasts = m_IsVisible && m_IsBlocksRaycasts;
+		m_CanvasGroup.blocksRaycasts = tf;
 	}
 }

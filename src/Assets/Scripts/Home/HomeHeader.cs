@@ -16,9 +16,6 @@ public class HomeHeader : MonoBehaviour
 	private Text m_TextStamina;
 	private Text m_TextStaminaTime;
 
-	private bool m_IsVisible = true;
-	private bool m_IsBlocksRaycasts = true;
-
 	public void Init(UnityAction<string> onClick)
 	{
 		m_CanvasGroup = gameObject.GetComponent<CanvasGroup>();
@@ -76,20 +73,11 @@ public class HomeHeader : MonoBehaviour
 
 	public void SetVisible(bool tf)
 	{
-		m_IsVisible = tf;
-		UpdateCanvasGroup();
+		gameObject.SetActive(tf);
 	}
 
 	public void SetBlocksRaycasts(bool tf)
 	{
-		m_IsBlocksRaycasts = tf;
-		UpdateCanvasGroup();
-	}
-
-	// 非表示の間は触れない
-	private void UpdateCanvasGroup()
-	{
-		m_CanvasGroup.alpha = m_IsVisible ? 1f : 0f;
-		m_CanvasGroup.blocksRaycasts = m_IsVisible && m_IsBlocksRaycasts;
+		m_CanvasGroup.blocksRaycasts = tf;
 	}
 }
