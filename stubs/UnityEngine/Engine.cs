@@ -44,7 +44,7 @@ namespace UnityEngine
 			pendingScene = null; loading = null; inFixed = false; acc = 0;
 			Prefab.assets.Clear();
 			Time.Reset();
-			Random.rng = new System.Random(1);
+			Random.rng = new System.Random();
 			Application.Reset();
 			Screen.sleepTimeout = 0;
 			Purchasing.TestStore.Reset();

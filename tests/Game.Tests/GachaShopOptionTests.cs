@@ -73,6 +73,9 @@ public class GachaShopOptionTests
 		Assert.Equal(MasterDBManager.GetPlayerUnitMast(5).sellExp, save.exp);
 		Assert.Equal(0, save.GetUnit(5).additiveLevel);
 		Assert.Empty(save.gachaResultList);
+		// the exp is kept across a restart
+		Play.Boot(dir);
+		Assert.Equal(MasterDBManager.GetPlayerUnitMast(5).sellExp, SaveDataManager.GetSaveData().exp);
 	}
 
 	[Fact]

@@ -320,6 +320,7 @@ public class HomeMenuGacha : MonoBehaviour
 				PlayerUnitMast status = MasterDBManager.GetPlayerUnitMast( unitID );
 				Util.DelayMethod( 0.5f, () => {
 					save.exp += status.sellExp;
+					SaveDataManager.Save();
 					HomeMain.SetHeaderVisible( true );
 				} );
 			}
