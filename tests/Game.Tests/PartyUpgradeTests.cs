@@ -50,9 +50,13 @@ public class PartyUpgradeTests
 	public void Party_DragJoinsSwapsLeaves_LastUnitStays_ArrowsAndLongPress()
 	{
 		GamePlayer p = Home(s => s.GetUnit(2).Unlock());
-		Assert.Contains(Text(TextTag.HOME_MENU_PARTY_NO, 1), Open(p, "party"));
+		string show = Open(p, "party");
+		Assert.Contains(Text(TextTag.HOME_MENU_PARTY_NO, 1), show);
+		// the new unit's thumbnail and the footer show NEW; pressing the unit clears its own
+		Assert.Equal(2, show.Split("  NEW\n").Length - 1);
 
 		Drag(p, "unit#2", "slot#2");
+		Assert.Equal(1, p.Do("show").Split("  NEW\n").Length - 1);
 		Assert.Equal(new[] { 1, 2, 0, 0, 0 }, Party());
 		Drag(p, "slot#1", "slot#2");
 		Assert.Equal(new[] { 2, 1, 0, 0, 0 }, Party());

@@ -179,6 +179,7 @@ public class StageUnitMover : MonoBehaviour {
     }
 
     private void OnDamage(bool isDead, bool forceKB) {
+        SoundManager.PlaySE(SETag.SE_BATTLE_DAMAGE_UNIT001);
         if (isDead) {
             Dead();
             return;

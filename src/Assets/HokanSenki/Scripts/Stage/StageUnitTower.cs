@@ -40,6 +40,7 @@ public class StageUnitTower : MonoBehaviour {
     private void Init_(StageUnitStatus.Type type, int hp, string damageLayer, Canvas canvas) {
         m_Status = GetComponent<StageUnitStatus>();
         m_Status.InitTower(type, hp);
+        m_Status.onDamage = (isDead, forceKB) => SoundManager.PlaySE(SETag.SE_BATTLE_DAMAGE_TOWER);
         m_DamageColl.gameObject.layer = LayerMask.NameToLayer(damageLayer);
         m_TextHP = Util.Instantiate(prefTextHP, transform.position + TEXT_HP_OFFSET, Quaternion.identity, canvas.transform).GetComponent<Text>();
         UpdateHP();
