@@ -82,12 +82,14 @@ public class GamePlayer
 		Engine.Touches.Add(new UnityEngine.Touch { position = touchPos, phase = phase, tapCount = 1 });
 	}
 
-	// Active objects in hierarchy order.
+	// Active objects in hierarchy order; a ScrollRect's content as the screen shows it, left to right.
 	static IEnumerable<GameObject> Walk(GameObject g)
 	{
 		if (!g || !g.activeSelf) yield break;
 		yield return g;
-		foreach (Transform k in g.transform) foreach (var x in Walk(k.gameObject)) yield return x;
+		var kids = g.transform.Cast<Transform>();
+		if (g.GetComponentInParent<ScrollRect>()?.content == g.transform) kids = kids.OrderBy(k => k.localPosition.x);
+		foreach (Transform k in kids) foreach (var x in Walk(k.gameObject)) yield return x;
 	}
 	static IEnumerable<T> Live<T>() => Engine.Roots.SelectMany(Walk).SelectMany(g => g.GetComponents<T>());
 
@@ -125,8 +127,14 @@ public class GamePlayer
 				if (!g.blocksRaycasts) return "a CanvasGroup above blocks raycasts";
 				if (!g.interactable) return "not interactable (CanvasGroup)";
 			}
+		var drawn = Engine.Roots.SelectMany(Walk).ToList();
+		if (drawn.Skip(drawn.IndexOf(b.gameObject) + Walk(b.gameObject).Count()).Any(FullScreenImage)) return "a full-screen image above covers it";
 		return Live<EventSystem>().Any(e => e.enabled) ? null : "EventSystem disabled";
 	}
+
+	// An image stretched over its parent, as a window's background that takes every touch.
+	static bool FullScreenImage(GameObject g) =>
+		g.GetComponent<Image>() is Image i && i.enabled && g.transform is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one;
 
 	string Show()
 	{
@@ -146,11 +154,11 @@ public class GamePlayer
 		return sb.ToString();
 	}
 
-	// By exact handle ("ok#2") or by bare handle: the topmost (last drawn) that a touch reaches.
+	// By exact handle ("ok#2") or by bare handle: the topmost (last drawn) that can be tapped, else the topmost.
 	static Button FindButton(string name)
 	{
 		var l = Buttons();
-		return l.FirstOrDefault(x => x.handle == name).b ?? l.LastOrDefault(x => x.bare == name && Reason(x.b)?.StartsWith("a CanvasGroup") != true).b
+		return l.FirstOrDefault(x => x.handle == name).b ?? l.LastOrDefault(x => x.bare == name && Reason(x.b) == null).b
 			?? l.LastOrDefault(x => x.bare == name).b;
 	}
 

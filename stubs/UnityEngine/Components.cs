@@ -8,7 +8,6 @@ namespace UnityEngine
 	// Orthographic camera over a 1280x720 screen.
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main => Engine.roots.SelectMany(r => r.Walk(false)).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -105,7 +104,6 @@ namespace UnityEngine
 	public class Canvas : Behaviour { }
 	public class CanvasGroup : Behaviour
 	{
-		public float alpha = 1;
 		public bool blocksRaycasts = true, interactable = true;
 	}
 }

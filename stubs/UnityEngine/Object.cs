@@ -95,8 +95,7 @@ namespace UnityEngine
 				return tr;
 			}
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (need != null && GetComponent(need) == null) AddQuiet(need);
+				if (GetComponent(rc.m_Type0) == null) AddQuiet(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(t, true);
 			c.go = this;
 			comps.Add(c);
@@ -257,9 +256,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-		public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
 	}
 }

@@ -110,6 +110,8 @@ public class BattleTests
 		string resume = Text(TextTag.STAGE_PAUSE_BUTTON_YES);
 		Assert.Equal("", p.Do("tap pause"));
 		p.Do("wait 1");
+		// the window's background takes the touches meant for the battle under it
+		Assert.Equal("can't tap pause: a full-screen image above covers it", p.Do("tap pause"));
 		int resource = Resource(p);
 		p.Do("wait 2");
 		Assert.Contains(resume, p.Do("show"));

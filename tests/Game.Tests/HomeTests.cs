@@ -55,8 +55,9 @@ public class HomeTests
 		Assert.Contains(HomePlay.Text(TextTag.HOME_NOTICE_GACHA_TUTORIAL_TEXT), screen);
 		Assert.Equal(new[] { "gacha" }, On(screen));
 		Assert.Contains("  [normal]\n  0\n", screen);
-		p.Do("tap notice_close");
-		p.Do("back");
+		// two notices stacked: each tap closes the topmost still open
+		Assert.Equal("", p.Do("tap notice_close"));
+		Assert.Equal("", p.Do("tap notice_close"));
 		p.Do("wait 1.2");
 		Assert.Contains("  [normal]\n", p.Do("show"));
 

@@ -334,6 +334,7 @@ public class StageMain : Singleton<StageMain>
             case "no":
                 GameSceneManager.LoadSceneAsyncFadeOut(GameSceneManager.GameSceneType.Home);
                 break;
+
             case "shop":
                 OpenHomeMenuShop();
                 break;
