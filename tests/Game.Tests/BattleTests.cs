@@ -2,22 +2,22 @@ using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class BattleTests
 {
 	static SaveData Save => SaveDataManager.GetSaveData();
 
-	static string Text(TextTag tag) => MasterDBManager.GetLocalText(tag);
+	static string HP(int hp, int max) => Text(TextTag.STAGE_TOWER_HP, hp, max);
 
-	static string HP(int hp, int max) => string.Format(Text(TextTag.STAGE_TOWER_HP), hp, max);
-
-	// Stage 1 started as the stage select's yes starts it, a few seconds into the battle.
+	// Story 1 read, stage 1 started from the stage select, a few seconds into the battle.
 	static GamePlayer Stage1()
 	{
-		GamePlayer p = Play.Home();
-		Assert.True(Save.PlayStage(1));
-		GameSceneManager.LoadSceneAsyncFadeOut(GameSceneManager.GameSceneType.Stage);
-		p.Do("wait 3");
+		GamePlayer p = Play.Home(s => s.GetStory(1).SetEnd());
+		foreach (string line in new[] { "tap stage", "wait 1", "tap yes", "wait 3" })
+		{
+			Assert.Equal("", p.Do(line));
+		}
 		Assert.StartsWith("Stage\n", p.Do("show"));
 		return p;
 	}
@@ -48,7 +48,7 @@ public class BattleTests
 		Assert.Equal("", p.Do("tap bomb"));
 		p.Do("wait 0.1");
 		Assert.Contains("[bomb] (can't tap: not interactable)", p.Do("show"));
-		string win = string.Format(Text(TextTag.STAGE_RESULT_WIN_EXP), 500);
+		string win = Text(TextTag.STAGE_RESULT_WIN_EXP, 500);
 		for (int i = 0; i < 20 && !p.Do("show").Contains(win); i++)
 		{
 			p.Do("tap unit#1");

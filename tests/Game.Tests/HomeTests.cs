@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Home shell: footer menus, back key, tutorial steps.
 public class HomeTests
@@ -18,7 +18,7 @@ public class HomeTests
 	[Fact]
 	public void FooterButtonsOpenTheirMenusWithTitlesAndBackReturnsHome()
 	{
-		GamePlayer p = HomePlay.Home(s => s.GetTutorial().SetTutorialEnd());
+		GamePlayer p = Play.Home(s => s.GetTutorial().SetTutorialEnd());
 		Assert.Equal(footer, On(p.Do("show")));
 		var menus = new (string button, TextTag title, Type menu)[]
 		{
@@ -32,27 +32,27 @@ public class HomeTests
 		};
 		foreach (var m in menus)
 		{
-			Assert.Contains(HomePlay.Text(m.title), HomePlay.Tap(p, m.button));
+			Assert.Contains(Text(m.title), Play.Tap(p, m.button));
 			Assert.NotNull(Menu(m.menu));
 		}
 
-		HomePlay.Tap(p, "shop");
+		Play.Tap(p, "shop");
 		p.Do("back");
 		p.Do("wait 1.2");
-		Assert.Contains(HomePlay.Text(TextTag.HOME_TITLE_HOME), p.Do("show"));
+		Assert.Contains(Text(TextTag.HOME_TITLE_HOME), p.Do("show"));
 		Assert.NotNull(Menu(typeof(HomeMenuStageSelect002)));
 	}
 
 	[Fact]
 	public void TutorialOpensTheFooterStepByStep()
 	{
-		string dir = HomePlay.NewDir();
-		Assert.Equal(new[] { "home" }, On(HomePlay.Home(null, dir).Do("show")));
+		string dir = NewDir();
+		Assert.Equal(new[] { "home" }, On(Play.Home(null, dir).Do("show")));
 
 		// Stage 1 cleared: gacha notice, only the gacha, its normal draw free
-		GamePlayer p = HomePlay.Home(s => s.ClearStage(1, SaveData.Stage.Eval.A), dir);
+		GamePlayer p = Play.Home(s => s.ClearStage(1, SaveData.Stage.Eval.A), dir);
 		string screen = p.Do("show");
-		Assert.Contains(HomePlay.Text(TextTag.HOME_NOTICE_GACHA_TUTORIAL_TEXT), screen);
+		Assert.Contains(Text(TextTag.HOME_NOTICE_GACHA_TUTORIAL_TEXT), screen);
 		Assert.Equal(new[] { "gacha" }, On(screen));
 		Assert.Contains("  [normal]\n  0\n", screen);
 		// two notices stacked: each tap closes the topmost still open
@@ -61,51 +61,23 @@ public class HomeTests
 		p.Do("wait 1.2");
 		Assert.Contains("  [normal]\n", p.Do("show"));
 
-		screen = HomePlay.Tap(p, "normal");
+		screen = Play.Tap(p, "normal");
 		Assert.Contains(StageUtil.GetTextPlayerUnitName(2), screen);
-		screen = HomePlay.Tap(p, "ok", "3");
+		screen = Play.Tap(p, "ok", "3");
 		Assert.True(SaveDataManager.GetSaveData().GetUnit(2).IsUnlock());
 		Assert.Equal(new[] { "home", "party", "option" }, On(screen));
 
 		// Story 3 read: everything
 		SaveDataManager.GetSaveData().GetStory(3).SetEnd();
-		Assert.Equal(footer, On(HomePlay.Tap(p, "home")));
+		Assert.Equal(footer, On(Play.Tap(p, "home")));
 
 		// Stage 2 cleared: the end notice with 100 gold
-		p = HomePlay.Home(s => s.ClearStage(2, SaveData.Stage.Eval.A), dir);
+		p = Play.Home(s => s.ClearStage(2, SaveData.Stage.Eval.A), dir);
 		screen = p.Do("show");
-		Assert.Contains(HomePlay.Text(TextTag.HOME_NOTICE_TUTORIAL_END_TEXT), screen);
+		Assert.Contains(Text(TextTag.HOME_NOTICE_TUTORIAL_END_TEXT), screen);
 		SaveData save = SaveDataManager.GetSaveData();
 		Assert.True(save.GetTutorial().isTutorialEnd);
 		Assert.Equal(100, save.gold);
 		Assert.Equal(footer, On(screen));
 	}
-}
-
-// Boot, set the save up, then on to Home with Play.Home's commands.
-static class HomePlay
-{
-	public static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
-
-	public static GamePlayer Home(Action<SaveData> setup, string dir = null, string platform = "Android")
-	{
-		var p = Play.Boot(dir, platform);
-		p.Do("wait 2");
-		setup?.Invoke(SaveDataManager.GetSaveData());
-		foreach (string line in new[] { "tap demo", "wait 2", "tap title", "wait 3" })
-		{
-			p.Do(line);
-		}
-		return p;
-	}
-
-	// Taps and waits past the change (menus close and open in 0.5 s each).
-	public static string Tap(GamePlayer p, string name, string wait = "1.2")
-	{
-		Assert.Equal("", p.Do("tap " + name));
-		p.Do("wait " + wait);
-		return p.Do("show");
-	}
-
-	public static string Text(TextTag tag) => MasterDBManager.GetLocalText(tag);
 }

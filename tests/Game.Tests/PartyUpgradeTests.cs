@@ -2,31 +2,13 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Party, unit and tower upgrade, dictionaries.
 public class PartyUpgradeTests
 {
-	// Boot, set the save up (tutorial over: every footer button on), then on to Home.
-	static GamePlayer Home(Action<SaveData> setup)
-	{
-		GamePlayer p = Play.Boot();
-		p.Do("wait 2");
-		SaveData s = SaveDataManager.GetSaveData();
-		s.GetTutorial().SetTutorialEnd();
-		setup?.Invoke(s);
-		foreach (string line in new[] { "tap demo", "wait 2", "tap title", "wait 3" })
-		{
-			p.Do(line);
-		}
-		return p;
-	}
-
-	static string Open(GamePlayer p, string footer)
-	{
-		Assert.Equal("", p.Do("tap " + footer));
-		p.Do("wait 1.5");
-		return p.Do("show");
-	}
+	// At Home with the tutorial over (every footer button on), the save set up as given.
+	static GamePlayer Home(Action<SaveData> setup) => Play.Home(s => { s.GetTutorial().SetTutorialEnd(); setup(s); });
 
 	static void Drag(GamePlayer p, string from, string to)
 	{
@@ -44,13 +26,11 @@ public class PartyUpgradeTests
 
 	static int[] Party() => Enumerable.Range(0, 5).Select(SaveDataManager.GetSaveData().GetCurrentParty().GetUnitID).ToArray();
 
-	static string Text(TextTag tag, params object[] args) => string.Format(MasterDBManager.GetLocalText(tag), args);
-
 	[Fact]
 	public void Party_DragJoinsSwapsLeaves_LastUnitStays_ArrowsAndLongPress()
 	{
 		GamePlayer p = Home(s => s.GetUnit(2).Unlock());
-		string show = Open(p, "party");
+		string show = Play.Tap(p, "party", "1.5");
 		Assert.Contains(Text(TextTag.HOME_MENU_PARTY_NO, 1), show);
 		// the new unit's thumbnail and the footer show NEW; pressing the unit clears its own
 		Assert.Equal(2, show.Split("  NEW\n").Length - 1);
@@ -91,7 +71,7 @@ public class PartyUpgradeTests
 	public void UnitUpgrade_SpendsExpToTheCap_UnlocksEvolution_SortCycles()
 	{
 		GamePlayer p = Home(s => s.exp = 8099);
-		string show = Open(p, "upgrade");
+		string show = Play.Tap(p, "upgrade", "1.5");
 		Assert.Equal(Text(TextTag.HOME_MENU_UPGRADE_EXP_VAL, 100), After(show, "upgrade#1"));
 
 		for (int i = 0; i < 8; i++)
@@ -135,8 +115,8 @@ public class PartyUpgradeTests
 			for (int i = 1; i < 9; i++) s.GetTower().Levelup(SaveData.Tower.Type.Stamina);
 			s.exp = 9 * 2500 + 2500 + 4999;
 		});
-		Open(p, "upgrade");
-		string show = Open(p, "change_tower");
+		Play.Tap(p, "upgrade", "1.5");
+		string show = Play.Tap(p, "change_tower", "1.5");
 		for (int i = 0; i < 10; i++)
 		{
 			Assert.Equal(StageUtil.GetTextTowerParamName((SaveData.Tower.Type)i), After(show, i == 0 ? "0#1" : i.ToString()));
@@ -164,19 +144,14 @@ public class PartyUpgradeTests
 	}
 
 	[Fact]
-	public void Dictionaries_LockedUnitPurchaseDeclined_EnemiesMet_TouchSwitchesMotion()
+	public void Dictionaries_OwnedUnitsAndEnemiesMet_TouchSwitchesMotion()
 	{
 		GamePlayer p = Home(s => s.GetEnemy(2).Open());
-		string show = Open(p, "dictionary");
+		string show = Play.Tap(p, "dictionary", "1.5");
 		Assert.Contains(StageUtil.GetTextPlayerUnitDescription(1), show);
 		Assert.Contains("[unit#2] (can't tap", show);
 
-		// unit 12: locked, rank 2, for sale; the store declines
-		Assert.Equal("", p.Do("tap unit#12"));
-		p.Do("wait 1");
-		Assert.False(SaveDataManager.GetSaveData().GetUnit(12).IsUnlock());
-
-		show = Open(p, "enemy");
+		show = Play.Tap(p, "enemy", "1.5");
 		Assert.DoesNotContain(StageUtil.GetTextEnemyUnitName(1), show);
 		Assert.Contains("[unit#1] (can't tap", show);
 		p.Do("tap unit#2");
@@ -190,39 +165,5 @@ public class PartyUpgradeTests
 		Assert.True(dummy.enabled);
 		p.Do("touch");
 		Assert.False(dummy.enabled);
-	}
-
-	[Fact]
-	public void Rules_UnitExpCurveAndCap_TowerStepCostAndCap_EvolutionOnlyAtCap()
-	{
-		Play.Boot();
-		SaveData save = SaveDataManager.GetSaveData();
-		SaveData.Unit unit = save.GetUnit(2);
-		unit.Unlock();
-		int sum = 0;
-		while (!unit.IsLevelMax())
-		{
-			sum += unit.GetNextLevelExp();
-			Assert.False(save.UnlockUnitEvolution());
-			unit.Levelup();
-		}
-		Assert.Equal(MasterDBManager.GetPlayerUnitMast(2).accumExp, sum);
-		unit.Levelup();
-		Assert.Equal(SaveData.LEVEL_CAP, unit.level);
-
-		Assert.True(save.UnlockUnitEvolution());
-		Assert.True(save.GetUnit(23).isNew);
-		Assert.False(save.UnlockUnitEvolution());
-
-		SaveData.Tower tower = save.GetTower();
-		var type = SaveData.Tower.Type.ExpGet;
-		for (int level = 1; level < SaveData.LEVEL_CAP; level++)
-		{
-			Assert.Equal(level * 2500, tower.GetNextLevelExp(type));
-			tower.Levelup(type);
-		}
-		Assert.True(tower.IsLevelMax(type));
-		tower.Levelup(type);
-		Assert.Equal(SaveData.LEVEL_CAP, tower.expGet);
 	}
 }

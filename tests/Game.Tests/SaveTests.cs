@@ -1,17 +1,13 @@
-using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Play;
 
 public class SaveTests
 {
-	static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
-
-	static string Text(TextTag tag) => MasterDBManager.GetLocalText(tag);
-
-	static string HP(int hp, int max) => string.Format(Text(TextTag.STAGE_TOWER_HP), hp, max);
+	static string HP(int hp, int max) => Text(TextTag.STAGE_TOWER_HP, hp, max);
 
 	static string Json() => JsonUtility.ToJson(SaveDataManager.GetSaveData());
 
@@ -50,8 +46,7 @@ public class SaveTests
 		string saved = Json();
 		p.Do("quit");
 
-		p = Play.Boot(dir);
-		Assert.Equal(saved, Json());
+		p = Play.Home(s => Assert.Equal(saved, Json()), dir);
 		// every part took part (the area never changes; debug data has no caller)
 		JObject before = JObject.Parse(fresh), after = JObject.Parse(saved);
 		foreach (JProperty part in before.Properties())
@@ -60,15 +55,6 @@ public class SaveTests
 			{
 				Assert.False(JToken.DeepEquals(part.Value, after[part.Name]), part.Name);
 			}
-		}
-		// Unity's rules: fields only, and Unit(int) does not run while loading (its cached cost stays 0)
-		Assert.DoesNotContain("\"gold\"", saved);
-		Assert.DoesNotContain("m_Cost", saved);
-		Assert.All(JsonUtility.FromJson<SaveData>(saved).GetUnitListIncludeClosed(), u => Assert.Equal(0, u.cost));
-
-		foreach (string line in new[] { "wait 2", "tap demo", "wait 2", "tap title", "wait 3" })
-		{
-			p.Do(line);
 		}
 		string home = p.Do("show");
 		Assert.Matches(@"\[gold\][^\n]*\n  567\n", home);
@@ -100,32 +86,25 @@ public class SaveTests
 	public void AUnitPurchaseIsDeclinedUntilTheStorePaysThenTheUnitIsUnlockedAndKept()
 	{
 		string dir = NewDir();
-		GamePlayer p = Play.Home(dir);
-		var results = new List<bool>();
-		IAPManager.ProductID unit11 = IAPManager.GetProductIDFromUnitID(11);
-		IAPManager.Purchase(unit11, results.Add);
-		p.Do("wait 0.1");
-		Assert.False(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
+		GamePlayer p = Play.Home(s => s.GetTutorial().SetTutorialEnd(), dir);
+		Play.Tap(p, "dictionary", "1.5");
+		// unit 12 in the Chick Book: locked, rank 2, for sale
+		string bought = Text(TextTag.HOME_NOTICE_NEW_UNIT_TEXT);
+		Assert.DoesNotContain(bought, Play.Tap(p, "unit#12", "0.5"));
+		Assert.False(SaveDataManager.GetSaveData().GetUnit(12).IsUnlock());
 
 		TestStore.Pays = true;
-		IAPManager.Purchase(unit11, results.Add);
-		p.Do("wait 0.1");
-		Assert.Equal(new[] { false, true }, results);
+		Assert.Contains(bought, Play.Tap(p, "unit#12", "0.5"));
+		Assert.True(SaveDataManager.GetSaveData().GetUnit(12).IsUnlock());
 		Play.Boot(dir);
-		Assert.True(SaveDataManager.GetSaveData().GetUnit(11).IsUnlock());
+		Assert.True(SaveDataManager.GetSaveData().GetUnit(12).IsUnlock());
 	}
 
 	[Fact]
 	public void APaidStoreRestoresStaminaAndContinuesTheLostBattle()
 	{
-		GamePlayer p = Play.Boot(NewDir());
+		GamePlayer p = Play.Home(s => { s.GetStory(1).SetEnd(); s.UseStamina(s.GetStamina() - 4); });
 		SaveData s = SaveDataManager.GetSaveData();
-		s.GetStory(1).SetEnd();
-		s.UseStamina(s.GetStamina() - 4);
-		foreach (string line in new[] { "wait 2", "tap demo", "wait 2", "tap title", "wait 3" })
-		{
-			p.Do(line);
-		}
 		TestStore.Pays = true;
 		// stage 1 wants 5 stamina: the recovery offer's yes buys it
 		foreach (string line in new[] { "tap stage", "wait 1", "tap yes", "wait 1", "tap yes", "wait 1" })

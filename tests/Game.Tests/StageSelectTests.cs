@@ -1,25 +1,12 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class StageSelectTests
 {
 	static SaveData Save => SaveDataManager.GetSaveData();
 
-	// At Home, the save set up as given once it is loaded.
-	static GamePlayer Home(Action<SaveData> setup, string dataDir = null)
-	{
-		GamePlayer p = Play.Boot(dataDir);
-		p.Do("wait 2");
-		setup(Save);
-		foreach (string line in new[] { "tap demo", "wait 2", "tap title", "wait 3" }) p.Do(line);
-		return p;
-	}
-
-	static string Text(TextTag tag) => MasterDBManager.GetLocalText(tag);
-
-	static GamePlayer AtStage1() => Home(s => s.GetStory(1).SetEnd());
+	static GamePlayer AtStage1() => Play.Home(s => s.GetStory(1).SetEnd());
 
 	[Fact]
 	public void YesSpendsTheStagesStaminaAndStartsTheStage()
@@ -30,10 +17,10 @@ public class StageSelectTests
 		p.Do("tap stage");
 		p.Do("wait 1");
 		string window = p.Do("show");
-		Assert.Contains(string.Format(Text(TextTag.STAGE_NAME), 1), window);
-		Assert.Contains(string.Format(Text(TextTag.HOME_MENU_STAGESELECT_STAMINA_TEXT), 5), window);
+		Assert.Contains(Text(TextTag.STAGE_NAME, 1), window);
+		Assert.Contains(Text(TextTag.HOME_MENU_STAGESELECT_STAMINA_TEXT, 5), window);
 		Assert.Contains("\n  " + StageUtil.CalcStageExp(1) + "\n", window);
-		Assert.Contains(string.Format(Text(TextTag.HOME_MENU_PARTY_NO), 1), window);
+		Assert.Contains(Text(TextTag.HOME_MENU_PARTY_NO, 1), window);
 
 		p.Do("tap yes");
 		Assert.Equal(max - 5, Save.GetStamina());
@@ -45,7 +32,7 @@ public class StageSelectTests
 	[Fact]
 	public void TooLittleStaminaOffersRecoveryWhosePurchaseIsDeclined()
 	{
-		GamePlayer p = Home(s => { s.GetStory(1).SetEnd(); s.UseStamina(s.GetStamina() - 4); });
+		GamePlayer p = Play.Home(s => { s.GetStory(1).SetEnd(); s.UseStamina(s.GetStamina() - 4); });
 		p.Do("tap stage");
 		p.Do("wait 1");
 		p.Do("tap yes");
@@ -76,14 +63,25 @@ public class StageSelectTests
 	[Fact]
 	public void StoryLinesAdvanceOnTouchAndTheReadStoryOpensStage1()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
-		GamePlayer p = Play.Home(dir);
+		string dir = NewDir();
+		GamePlayer p = Play.Home(null, dir);
 		string home = p.Do("show");
 		Assert.Contains("[story]", home);
 		Assert.DoesNotContain("[stage]", home);
 
+		// the story's BGM starts only after the home BGM has faded out
+		AudioSource bgm = SoundManager.GetInstance().GetComponents<AudioSource>()[0];
+		string homeClip = bgm.clip.name;
+		bool faded = false;
 		p.Do("tap story");
-		p.Do("wait 1");
+		for (int i = 0; i < 60 && bgm.clip.name == homeClip; i++)
+		{
+			faded |= bgm.volume < Save.volumeBGM;
+			p.Do("wait 0.05");
+		}
+		Assert.True(faded);
+		Assert.EndsWith(MasterDBManager.GetSoundBGMFileName("BGM_STORY01"), bgm.clip.name);
+		Assert.True(bgm.isPlaying);
 		var lines = MasterDBManager.GetStoryTalkMastList(1);
 		for (int i = 0; i < lines.Count; i++)
 		{
@@ -101,7 +99,7 @@ public class StageSelectTests
 		Assert.Equal("BGM_HOME", SoundManager.GetCurrentBGMTag());
 
 		// kept in the save: the next start shows stage 1 at once
-		p = Play.Home(dir);
+		p = Play.Home(null, dir);
 		Assert.Contains("  [stage]\n  1\n", p.Do("show"));
 	}
 
@@ -109,7 +107,7 @@ public class StageSelectTests
 	public void SkipEndsTheStoryAndTheNextButtonAppears()
 	{
 		// stage 1 cleared (tutorial over): story 2 (after stage 1) is the newest button
-		GamePlayer p = Home(s => { s.GetStory(1).SetEnd(); s.ClearStage(1, SaveData.Stage.Eval.B); s.GetTutorial().SetTutorialEnd(); });
+		GamePlayer p = Play.Home(s => { s.GetStory(1).SetEnd(); s.ClearStage(1, SaveData.Stage.Eval.B); s.GetTutorial().SetTutorialEnd(); });
 		string before = p.Do("show");
 		Assert.Contains("[story#2]", before);
 		Assert.DoesNotContain("[story#3]", before);
