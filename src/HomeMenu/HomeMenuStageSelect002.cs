@@ -114,7 +114,7 @@ public class HomeMenuStageSelect002 : MonoBehaviour
 		// ステージ情報を生成.
 		CreateStageSelect_( stageSelectIdx, stageNum );
 
-		m_ScrollRect.horizontalNormalizedPosition = Mathf.Clamp01( stageSelectIdx / (float)( stageNum - 1 ) );
+		m_ScrollRect.horizontalNormalizedPosition = Mathf.Clamp01( stageSelectIdx / (float)Mathf.Max( stageNum - 1, 1 ) );
 	}
 
 	// エリア実体を生成する.

@@ -334,12 +334,10 @@ public class CommonUIUnitThumbnail : MonoBehaviour
 		}
 
 		// 個別登録されたコールバックがあれば呼んでやりましょう
-		if( m_OnPointerExit == null ){
-			return;
+		if( m_OnPointerExit != null ){
+			// コールバック
+			m_OnPointerExit( this );
 		}
-
-		// コールバック
-		m_OnPointerExit( this );
 
 		// 詳細閉じる
 		m_IsHold = false;

@@ -310,7 +310,7 @@ public class SaveData
     public int ClearStage(int stageID, Stage.Eval eval)
     {
         var stage = GetStage(stageID);
-        stage.eval = eval;  // キャンペーン評価を更新.
+        if (stage.eval < eval) { stage.eval = eval; }  // キャンペーン評価を更新.
 
         // 次のステージを解放する.
         var stageList = GetAreaStageList(stage.areaID);

@@ -30,13 +30,14 @@ public class SaveDataManager : Singleton<SaveDataManager>
 
         if (!File.Exists(savePath))
         {
+            if (Application.platform == RuntimePlatform.Android)
             using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
                 using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
                     using (AndroidJavaObject file = activity.Call<AndroidJavaObject>("getExternalFilesDir", null))
                     {
-                        string path = file.Call<string>("getAbsolutePath") + "/save.dat";
+                        string path = (file != null) ? file.Call<string>("getAbsolutePath") + "/save.dat" : null;
                         // If the file exists in the old path
                         if (File.Exists(path))
                         {
