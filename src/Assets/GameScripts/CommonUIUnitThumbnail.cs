@@ -109,57 +109,57 @@ public class CommonUIUnitThumbnail : MonoBehaviour
 		EventTrigger	_Trigger = Util.AddComponentOnce<EventTrigger>( _Btn.gameObject );
 
 		// ポインター侵入
-		EventTrigger.Entry	_Entry0 = new EventTrigger.Entry();
-	    _Entry0.eventID = EventTriggerType.PointerEnter;
-	    _Entry0.callback.AddListener( OnPointerEnter );
-	    _Trigger.triggers.Add( _Entry0 );
+		EventTrigger.Entry	_EntryEnter = new EventTrigger.Entry();
+	    _EntryEnter.eventID = EventTriggerType.PointerEnter;
+	    _EntryEnter.callback.AddListener( OnPointerEnter );
+	    _Trigger.triggers.Add( _EntryEnter );
 
 		// ポインター脱出
-		EventTrigger.Entry	_Entry1 = new EventTrigger.Entry();
-	    _Entry1.eventID = EventTriggerType.PointerExit;
-	    _Entry1.callback.AddListener( OnPointerExit );
-	    _Trigger.triggers.Add( _Entry1 );
+		EventTrigger.Entry	_EntryExit = new EventTrigger.Entry();
+	    _EntryExit.eventID = EventTriggerType.PointerExit;
+	    _EntryExit.callback.AddListener( OnPointerExit );
+	    _Trigger.triggers.Add( _EntryExit );
 
 		// ポインタダウン
-		EventTrigger.Entry	_Entry2 = new EventTrigger.Entry();
-	    _Entry2.eventID = EventTriggerType.PointerDown;
-	    _Entry2.callback.AddListener( OnPointerDown );
-	    _Trigger.triggers.Add( _Entry2 );
+		EventTrigger.Entry	_EntryDown = new EventTrigger.Entry();
+	    _EntryDown.eventID = EventTriggerType.PointerDown;
+	    _EntryDown.callback.AddListener( OnPointerDown );
+	    _Trigger.triggers.Add( _EntryDown );
 
 		// ポインタアップ
-		EventTrigger.Entry	_Entry3 = new EventTrigger.Entry();
-	    _Entry3.eventID = EventTriggerType.PointerUp;
-	    _Entry3.callback.AddListener( OnPointerUp );
-	    _Trigger.triggers.Add( _Entry3 );
+		EventTrigger.Entry	_EntryUp = new EventTrigger.Entry();
+	    _EntryUp.eventID = EventTriggerType.PointerUp;
+	    _EntryUp.callback.AddListener( OnPointerUp );
+	    _Trigger.triggers.Add( _EntryUp );
 
 		// 親スクロールビューが居たら渡しておく
 		m_ParentScrollRect = gameObject.GetComponentInParent<ScrollRect>();
 		if( m_ParentScrollRect != null ){
 			// ドラッグ開始
-			EventTrigger.Entry	_Entry10 = new EventTrigger.Entry();
-		    _Entry10.eventID = EventTriggerType.BeginDrag;
-		    _Entry10.callback.AddListener( OnBeginDrag );
-		    _Trigger.triggers.Add( _Entry10 );
+			EventTrigger.Entry	_EntryBeginDrag = new EventTrigger.Entry();
+		    _EntryBeginDrag.eventID = EventTriggerType.BeginDrag;
+		    _EntryBeginDrag.callback.AddListener( OnBeginDrag );
+		    _Trigger.triggers.Add( _EntryBeginDrag );
 			// ドラッグ中
-			EventTrigger.Entry	_Entry11 = new EventTrigger.Entry();
-		    _Entry11.eventID = EventTriggerType.Drag;
-		    _Entry11.callback.AddListener( OnDrag );
-		    _Trigger.triggers.Add( _Entry11 );
+			EventTrigger.Entry	_EntryDrag = new EventTrigger.Entry();
+		    _EntryDrag.eventID = EventTriggerType.Drag;
+		    _EntryDrag.callback.AddListener( OnDrag );
+		    _Trigger.triggers.Add( _EntryDrag );
 			// ドラッグ終了
-			EventTrigger.Entry	_Entry12 = new EventTrigger.Entry();
-		    _Entry12.eventID = EventTriggerType.EndDrag;
-		    _Entry12.callback.AddListener( OnEndDrag );
-		    _Trigger.triggers.Add( _Entry12 );
+			EventTrigger.Entry	_EntryEndDrag = new EventTrigger.Entry();
+		    _EntryEndDrag.eventID = EventTriggerType.EndDrag;
+		    _EntryEndDrag.callback.AddListener( OnEndDrag );
+		    _Trigger.triggers.Add( _EntryEndDrag );
 			// ポインタードラッグ
-			EventTrigger.Entry	_Entry13 = new EventTrigger.Entry();
-		    _Entry13.eventID = EventTriggerType.InitializePotentialDrag;
-		    _Entry13.callback.AddListener( OnInitializePointerDrag );
-		    _Trigger.triggers.Add( _Entry13 );
+			EventTrigger.Entry	_EntryInitializePotentialDrag = new EventTrigger.Entry();
+		    _EntryInitializePotentialDrag.eventID = EventTriggerType.InitializePotentialDrag;
+		    _EntryInitializePotentialDrag.callback.AddListener( OnInitializePotentialDrag );
+		    _Trigger.triggers.Add( _EntryInitializePotentialDrag );
 			// スクロール
-			EventTrigger.Entry	_Entry14 = new EventTrigger.Entry();
-		    _Entry14.eventID = EventTriggerType.Scroll;
-		    _Entry14.callback.AddListener( OnScroll );
-		    _Trigger.triggers.Add( _Entry14 );
+			EventTrigger.Entry	_EntryScroll = new EventTrigger.Entry();
+		    _EntryScroll.eventID = EventTriggerType.Scroll;
+		    _EntryScroll.callback.AddListener( OnScroll );
+		    _Trigger.triggers.Add( _EntryScroll );
 		}
 	}
 
@@ -254,8 +254,7 @@ public class CommonUIUnitThumbnail : MonoBehaviour
 			}
 		}else{
 			// サムネイルセット
-			Sprite _ImgThumb = Resources.Load<Sprite>( string.Format( "Stage/Icon/unit_icon{0:0000}", _Mast.modelID ) );
-			m_Thumb.sprite = _ImgThumb;
+			m_Thumb.sprite = Resources.Load<Sprite>( string.Format( "Stage/Icon/unit_icon{0:0000}", _Mast.modelID ) );
 			m_Thumb.transform.localScale = new Vector3( -m_ThumbScale.x, m_ThumbScale.y, m_ThumbScale.z );
 
 			// フレーム
@@ -390,7 +389,7 @@ public class CommonUIUnitThumbnail : MonoBehaviour
 	}
 
 	// スクロールビュー用のポインタードラッグ
-	public void OnInitializePointerDrag( BaseEventData eventData )
+	public void OnInitializePotentialDrag( BaseEventData eventData )
 	{
 		m_ParentScrollRect.OnInitializePotentialDrag( eventData as PointerEventData );
 	}

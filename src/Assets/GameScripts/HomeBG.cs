@@ -49,8 +49,8 @@ public class HomeBG : MonoBehaviour
 				float _x = ( X - posX )*BG_SIZE;
 
 				// インスタンス生成
-				GameObject obj = Util.Instantiate( prefBG, m_Root.transform, false );
-				obj.transform.localPosition = new Vector3( _x, _y );
+				GameObject bg = Util.Instantiate( prefBG, m_Root.transform, false );
+				bg.transform.localPosition = new Vector3( _x, _y );
 			}
 		}
 	}

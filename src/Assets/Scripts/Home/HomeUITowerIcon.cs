@@ -78,7 +78,7 @@ public class HomeUITowerIcon : MonoBehaviour
 
 			var entryInitializePotentialDrag = new EventTrigger.Entry();
 			entryInitializePotentialDrag.eventID = EventTriggerType.InitializePotentialDrag;
-			entryInitializePotentialDrag.callback.AddListener( OnInitializePointerDrag );
+			entryInitializePotentialDrag.callback.AddListener( OnInitializePotentialDrag );
 			trigger.triggers.Add(entryInitializePotentialDrag);
 
 			var entryScroll = new EventTrigger.Entry();
@@ -194,7 +194,7 @@ public class HomeUITowerIcon : MonoBehaviour
 		m_ParentScrollRect.OnEndDrag(eventData as PointerEventData);
 	}
 
-	public void OnInitializePointerDrag(BaseEventData eventData)
+	public void OnInitializePotentialDrag(BaseEventData eventData)
 	{
 		m_ParentScrollRect.OnInitializePotentialDrag(eventData as PointerEventData);
 	}

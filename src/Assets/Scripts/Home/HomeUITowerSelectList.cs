@@ -33,7 +33,7 @@ public class HomeUITowerSelectList : MonoBehaviour
 			Destroy(m_Content.GetChild(i).gameObject);
 		}
 		
-		const int TYPE_MAX = 10;
+		const int TYPE_MAX = (int)SaveData.Tower.Type.Max;
 		for (int i = 0; i < TYPE_MAX; i++)
 		{
 			var icon = Util.Instantiate(prefUIIcon, m_Content, false).GetComponent<HomeUITowerIcon>();

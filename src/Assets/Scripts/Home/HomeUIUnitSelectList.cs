@@ -266,8 +266,7 @@ public class HomeUIUnitSelectList : MonoBehaviour
 	{
 		SoundManager.PlaySE("SE_TAP001");
 
-		int n = ((int)m_SortType + 1) % (int)SortType.Max;
-		m_SortType = (SortType)n;
+		m_SortType = (SortType)(((int)m_SortType + 1) % (int)SortType.Max);
 		Sort(m_SortType);
 	}
 }
