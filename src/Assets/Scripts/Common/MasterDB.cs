@@ -117,7 +117,7 @@ public class MasterDBManager : Singleton<MasterDBManager>
 
 	public static string GetLocalText(TextTag tag)
 	{
-		if( (int)tag < 0 || (int)tag >= 271 )
+		if( (int)tag < 0 || (int)tag >= (int)TextTag.MAX )
 		{
 			Debug.LogError("TAG Error: " + tag);
 			return string.Empty;
@@ -255,8 +255,8 @@ public class MasterDBManager : Singleton<MasterDBManager>
     public static StoryMast GetStoryMast(int stageID, bool isAfterClearing)
     {
         MasterDBManager mdb = Singleton<MasterDBManager>.GetInstance();
-        int b = (isAfterClearing) ? 1 : 0;
-        return mdb.m_StoryMast.item.Find(x => (x.stageID == stageID) && (x.isAfterClearing == b));
+        int afterClearing = (isAfterClearing) ? 1 : 0;
+        return mdb.m_StoryMast.item.Find(x => (x.stageID == stageID) && (x.isAfterClearing == afterClearing));
     }
 
     public static List<StoryMast> GetStoryMastList()

@@ -186,9 +186,7 @@ public class SaveData
 
         // DEBUG情報.
         m_DebugData = new DebugData();
-        var stageMast = MasterDBManager.GetStageMastList();
-        int stageMastMax = stageMast.Count;
-        m_DebugData.levelPlayCount = new int[stageMastMax];
+        m_DebugData.levelPlayCount = new int[MasterDBManager.GetStageMastList().Count];
     }
 
     public void Set(SaveData src)
@@ -223,8 +221,8 @@ public class SaveData
         }
 
 
-        int n1 = m_Unit.Count;
-        for (int i = 0; i < n1; i++)
+        int unitNum = m_Unit.Count;
+        for (int i = 0; i < unitNum; i++)
         {
             m_Unit[i].Init( src.m_Unit.Find(x => x.id == m_Unit[i].id) );
         }
@@ -234,23 +232,23 @@ public class SaveData
         }
 
 
-        int n2 = m_Stage.Count;
-        for (int i = 0; i < n2; i++)
+        int stageNum = m_Stage.Count;
+        for (int i = 0; i < stageNum; i++)
         {
             m_Stage[i].Init(src.m_Stage.Find(x => x.stageID == m_Stage[i].stageID));
         }
 
 
         // 未確認の敵.
-        int n3 = m_Enemy.Count;
-        for (int i = 0; i < n3; i++)
+        int enemyNum = m_Enemy.Count;
+        for (int i = 0; i < enemyNum; i++)
         {
             m_Enemy[i].Init(src.m_Enemy.Find(x => x.id == m_Enemy[i].id));
         }
 
 
-        int n4 = m_Story.Count;
-        for (int i = 0; i < n4; i++)
+        int storyNum = m_Story.Count;
+        for (int i = 0; i < storyNum; i++)
         {
             m_Story[i].Init(src.m_Story.Find(x => x.id == m_Story[i].id));
         }
@@ -261,11 +259,11 @@ public class SaveData
         {
             m_DebugData.currLevel = src.m_DebugData.currLevel;
             m_DebugData.totalPlayTimeTick = src.m_DebugData.totalPlayTimeTick;
-            int n0 = m_DebugData.levelPlayCount.Length;
+            int levelPlayCountNum = m_DebugData.levelPlayCount.Length;
             if (src.m_DebugData.levelPlayCount != null)
             {
-                n0 = Mathf.Min(n0, src.m_DebugData.levelPlayCount.Length);
-                for (int i = 0; i < n0; i++)
+                levelPlayCountNum = Mathf.Min(levelPlayCountNum, src.m_DebugData.levelPlayCount.Length);
+                for (int i = 0; i < levelPlayCountNum; i++)
                 {
                     m_DebugData.levelPlayCount[i] = src.m_DebugData.levelPlayCount[i];
                 }
@@ -318,7 +316,7 @@ public class SaveData
         if (currStageIdx < stageList.Count - 1)
         {
             var nextStage = stageList[currStageIdx + 1];
-            if (nextStage.eval <= 0)
+            if (nextStage.eval <= Stage.Eval.None)
             {
                 nextStage.eval = SaveData.Stage.Eval.Unrated;
                 m_CurrStageSelectIdx += 1;
@@ -353,7 +351,7 @@ public class SaveData
         // ステージをすべて最初にして、スタミナ不足を回避する.
         foreach (var stage in m_Stage)
         {
-            if (stage.eval <= 0)
+            if (stage.eval <= Stage.Eval.None)
             {
                 stage.eval = Stage.Eval.Unrated;
             }
@@ -401,8 +399,7 @@ public class SaveData
     /// <summary> 指定したユニットIDがパーティに存在するか? </summary>
     public bool IsPartyUnit(int id)
     {
-        var party = GetCurrentParty();
-        return party.HasUnit(id);
+        return GetCurrentParty().HasUnit(id);
     }
 
 
@@ -529,7 +526,7 @@ public class SaveData
     {
         TimeSpan timeLeft = GetStaminaRestoreTimeSpan();
         int max = GetStaminaMax();
-        int stamina = max - Mathf.CeilToInt((float)(timeLeft.TotalSeconds / 60d));
+        int stamina = max - Mathf.CeilToInt((float)(timeLeft.TotalSeconds / STAMINA_RESTORE_SEC));
         return Mathf.Clamp(stamina, 0, max);
     }
 
@@ -543,8 +540,7 @@ public class SaveData
     public TimeSpan GetStaminaRestoreTimeSpan()
     {
         var restoreTime = new DateTime(m_StaminaRestoreTicks);
-        TimeSpan timeLeft = restoreTime.Subtract(DateTime.Now);
-        return timeLeft;
+        return restoreTime.Subtract(DateTime.Now);
     }
 
     /// <summary> スタミナを消費する. </summary>
@@ -583,9 +579,8 @@ public class SaveData
     // アドの待機チェック.--------------------
     public TimeSpan GetAdsWaitTimeSpan()
     {
-        var restoreTime = new DateTime(m_AdsWaitTicks);
-        var timeLeft = restoreTime.Subtract(DateTime.Now);
-        return timeLeft;
+        var waitEndTime = new DateTime(m_AdsWaitTicks);
+        return waitEndTime.Subtract(DateTime.Now);
     }
 
     public bool IsAdsWaitOK()
@@ -668,9 +663,9 @@ public class SaveData
 
         public Tower()
         {
-            int v = (int)Type.Max;
-            m_Level = new int[v];
-            for(int i = 0; i < v; i++) { m_Level[i] = 1; }
+            int typeNum = (int)Type.Max;
+            m_Level = new int[typeNum];
+            for(int i = 0; i < typeNum; i++) { m_Level[i] = 1; }
         }
 
         public void Init(Tower src)
@@ -785,8 +780,7 @@ public class SaveData
 
         public void Init(Party src)
         {
-            int n = UNIT_MAX_NUM;
-            for (int i = 0; i < n; i++)
+            for (int i = 0; i < UNIT_MAX_NUM; i++)
             {
                 m_ID[i] = src.m_ID[i];
             }
@@ -807,9 +801,8 @@ public class SaveData
         /// <summary> パーティに登録しているユニットの数を取得する. </summary>
         public int GetUnitNum()
         {
-            int n = UNIT_MAX_NUM;
             int num = 0;
-            for (int i = 0; i < n; i++)
+            for (int i = 0; i < UNIT_MAX_NUM; i++)
             {
                 if (m_ID[i] <= 0) { continue; }
                 ++num;
@@ -820,8 +813,7 @@ public class SaveData
         /// <summary> ユニットIDがパーティに登録済か? </summary>
         public bool HasUnit(int id)
         {
-            int n = UNIT_MAX_NUM;
-            for (int i = 0; i < n; i++)
+            for (int i = 0; i < UNIT_MAX_NUM; i++)
             {
                 if (m_ID[i] <= 0) { continue; }
                 if (m_ID[i] == id) { return true; }
@@ -1046,7 +1038,7 @@ public class SaveData
         }
 
         public Progress progress { get { return (Progress)m_Progress; } }
-        public bool isTutorialEnd { get { return m_Progress >= 6;} }
+        public bool isTutorialEnd { get { return m_Progress >= (int)Progress.Max;} }
 
         public void Init(Tutorial src)
         {
@@ -1060,14 +1052,14 @@ public class SaveData
             ++m_Progress;
             if (m_Progress > (int)Progress.Max)
             {
-                m_Progress = 6;
+                m_Progress = (int)Progress.Max;
             }
         }
 
         /// <summary> チュートリアルを終了状態にする.</summary>
         public void SetTutorialEnd()
         {
-            m_Progress = 6;
+            m_Progress = (int)Progress.Max;
         }
     }
 

@@ -74,7 +74,7 @@ public class SaveDataManager : Singleton<SaveDataManager>
                 int dataSize = reader.ReadInt32();
                 data = reader.ReadBytes(dataSize);
 
-                Decrypto(data, salt, iv, out json);
+                Decrypt(data, salt, iv, out json);
             }
         }
 
@@ -86,7 +86,7 @@ public class SaveDataManager : Singleton<SaveDataManager>
     {
         byte[] data, salt, iv;
         string json = JsonUtility.ToJson(Singleton<SaveDataManager>.GetInstance().m_SaveData);
-        Encrypto(out data, out salt, out iv, json);
+        Encrypt(out data, out salt, out iv, json);
 
         using (FileStream file = new FileStream(savePath, FileMode.Create, FileAccess.Write))
         {
@@ -107,7 +107,7 @@ public class SaveDataManager : Singleton<SaveDataManager>
         }
     }
 
-    private static void Encrypto(out byte[] data, out byte[] salt, out byte[] iv, string json)
+    private static void Encrypt(out byte[] data, out byte[] salt, out byte[] iv, string json)
     {
         AesManaged aes = CreateAesManaged();
         Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(key, 16, 1000);
@@ -130,7 +130,7 @@ public class SaveDataManager : Singleton<SaveDataManager>
         }
     }
 
-    private static void Decrypto(byte[] data, byte[] salt, byte[] iv, out string json)
+    private static void Decrypt(byte[] data, byte[] salt, byte[] iv, out string json)
     {
 
         AesManaged aes = CreateAesManaged();
