@@ -318,12 +318,12 @@ public class HomeMain : Singleton<HomeMain>
 				// BGM
 				if (m_MenuPrefab != prefMenuStory)
 				{
-					string behind = "BGM_HOME";
-					if (behind != SoundManager.GetCurrentBGMTag())
+					string bgmTag = "BGM_HOME";
+					if (bgmTag != SoundManager.GetCurrentBGMTag())
 					{
 						SoundManager.StopBGM(0.25f);
 					}
-					SoundManager.PlayBGM(behind, true);
+					SoundManager.PlayBGM(bgmTag, true);
 				}
                 break;
 
@@ -549,8 +549,7 @@ public class HomeMain : Singleton<HomeMain>
         // コンポーネントがないときは弾く
         if (prefMenu != null)
         {
-            HomeMenuTransition htmp = prefMenu.GetComponent<HomeMenuTransition>();
-            if (htmp == null)
+            if (prefMenu.GetComponent<HomeMenuTransition>() == null)
             {
                 return;
             }

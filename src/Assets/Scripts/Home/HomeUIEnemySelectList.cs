@@ -36,8 +36,7 @@ public class HomeUIEnemySelectList : UnityEngine.MonoBehaviour
 	{
 		if(m_UnitListIdx >= m_UnitList.Count) return;
 
-		UnityEngine.GameObject go = Util.Instantiate(prefThumbnail, m_Content, false);
-		HomeUIEnemyThumbnail t = go.GetComponent<HomeUIEnemyThumbnail>();
+		HomeUIEnemyThumbnail t = Util.Instantiate(prefThumbnail, m_Content, false).GetComponent<HomeUIEnemyThumbnail>();
 		t.Init(m_UnitList[m_UnitListIdx].id, m_OnClick);
 
 		m_UnitListIdx++;

@@ -31,9 +31,8 @@ public class HomeUIEnemyThumbnail : UnityEngine.MonoBehaviour
 				UnityEngine.Resources.Load<UnityEngine.Sprite>("Stage/Icon/unit_icon0000");
 			SetButtonInteractable(false);
 		} else {
-			UnityEngine.Sprite s = UnityEngine.Resources.Load<UnityEngine.Sprite>(
+			m_Thumb.sprite = UnityEngine.Resources.Load<UnityEngine.Sprite>(
 				string.Format("Stage/Icon/unit_icon{0:0000}",eum.modelID));
-			m_Thumb.sprite = s;
 			SetButtonInteractable(true);
 		}
 

@@ -57,8 +57,7 @@ public class HomeUIPartySelectList : UnityEngine.MonoBehaviour
 		for(int i = 0; i < 5; i++)
 		{
 			var thumbparent = Util.Find(m_UISetupList.root, string.Format("tmb_{0:00}", i + 1));
-			UnityEngine.GameObject go = Util.Instantiate(prefThumbnail, thumbparent, false);
-			m_Thumbnail.Add(go.GetComponent<CommonUIUnitThumbnail>());
+			m_Thumbnail.Add(Util.Instantiate(prefThumbnail, thumbparent, false).GetComponent<CommonUIUnitThumbnail>());
 		}
 
 		m_PagePoint = new System.Collections.Generic.List<UnityEngine.UI.Image>();
@@ -89,15 +88,15 @@ public class HomeUIPartySelectList : UnityEngine.MonoBehaviour
 			m_Thumbnail[i].Init(party.GetUnitID(i), m_OnClick, m_OnPointerEnter, m_OnPointerExit,false);
 			m_Thumbnail[i].SetTextDetail(CommonUIUnitThumbnail.Detail.Level);
 		}
-		int ct = sd.GetCurrentPartyIndex();
+		int currentPartyIndex = sd.GetCurrentPartyIndex();
 		for (int i = 0; i < 3; i++) {
-			if (i == ct) {
+			if (i == currentPartyIndex) {
 				m_PagePoint[i].color = UnityEngine.Color.white;
 			}else{
 				m_PagePoint[i].color = m_PageColor;
 			}
 		}
-		m_TextNo.text = string.Format(MasterDBManager.GetLocalText(TextTag.HOME_MENU_PARTY_NO),ct + 1);
+		m_TextNo.text = string.Format(MasterDBManager.GetLocalText(TextTag.HOME_MENU_PARTY_NO),currentPartyIndex + 1);
 	}
 
 	public int GetThumbnailIndex(int id)

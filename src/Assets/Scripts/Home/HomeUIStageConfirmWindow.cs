@@ -11,11 +11,11 @@ public class HomeUIStageConfirmWindow : UnityEngine.MonoBehaviour
 	{
 		m_OnClick = callback;
 
-		var home = gameObject.GetComponent<HomeUIPartySelectList>();
-		home.Init(null, null, null);
-		home.InitStageConfirmWindow(stageID, OnClick);
+		var partySelectList = gameObject.GetComponent<HomeUIPartySelectList>();
+		partySelectList.Init(null, null, null);
+		partySelectList.InitStageConfirmWindow(stageID, OnClick);
 
-		m_Animator = home.GetStageConfirmWindowAnimator();
+		m_Animator = partySelectList.GetStageConfirmWindowAnimator();
 
 		m_IsOpen = true;
 	}
