@@ -293,27 +293,27 @@ public class HomeMenuStageSelect002 : MonoBehaviour
 		//============================================
 		if ( GameInput.GetKeyDownAndroidBack() )
 		{
-			bool isExecPattern1 = true;
+			bool canQuitGame = true;
 			if ( m_ConfirmWindow != null )
 			{
 				if ( m_ConfirmWindow.IsOpen() )
 				{
-					isExecPattern1 = false;
+					canQuitGame = false;
 				}
 			}
 			else if ( CommonUIManager.IsOpenConfirmWindow() )
 			{
-				isExecPattern1 = false;
+				canQuitGame = false;
 			}
 			else if ( CommonUIManager.IsOpenNoticeWindow() )
 			{
-				isExecPattern1 = false;
+				canQuitGame = false;
 			}
 
 			//----------------------
 			// ゲームを終了.
 			//----------------------
-			if ( isExecPattern1 )
+			if ( canQuitGame )
 			{
 				Application.Quit();
 			}
@@ -333,8 +333,7 @@ public class HomeMenuStageSelect002 : MonoBehaviour
 				if ( tf )
 				{
 					SaveData saveData = SaveDataManager.GetSaveData();
-					bool ret = saveData.PlayStage( stageID );
-					if ( ret )
+					if ( saveData.PlayStage( stageID ) )
 					{
 						saveData.stageSelectIdx = idx;
 						SaveDataManager.Save();

@@ -88,8 +88,8 @@ public class HomeMenuUpgradeUnit : MonoBehaviour
 		m_Upgrade.SetTextLevel( saveUnit.level, saveUnit.additiveLevel );
 		m_Upgrade.SetTextName( id );
 
-		Vector3 p = GameCanvas.canvasCamera.WorldToViewportPoint( m_Upgrade.GetModelNull().position );
-		m_UnitModel.CreateModelPlayer( id, p );
+		Vector3 viewportPos = GameCanvas.canvasCamera.WorldToViewportPoint( m_Upgrade.GetModelNull().position );
+		m_UnitModel.CreateModelPlayer( id, viewportPos );
 	}
 
 	private void Upgrade( int id )

@@ -169,10 +169,10 @@ public class HomeMenuParty : MonoBehaviour
 				party.SetUnitID( partyIndex, dstID );
 			}
 			
-			int partyIndex2 = m_PartySelectList.GetThumbnailIndex( m_DragDstThumbnail );
-			if( 0 <= partyIndex2 )	// 編成中のカードからのスワップの場合、この通ります
+			int dstPartyIndex = m_PartySelectList.GetThumbnailIndex( m_DragDstThumbnail );
+			if( 0 <= dstPartyIndex )	// 編成中のカードからのスワップの場合、この通ります
 			{
-				party.SetUnitID( partyIndex2, srcID );
+				party.SetUnitID( dstPartyIndex, srcID );
 			}
 		}
 	}
