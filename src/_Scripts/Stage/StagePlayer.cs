@@ -76,9 +76,7 @@ public class StagePlayer : MonoBehaviour
 
 	public List<StageUnitStatus> GetStageUnitStatusAll()
 	{
-		List<StageUnitStatus> status_list = new List<StageUnitStatus>(gameObject.GetComponentsInChildren<StageUnitStatus>());
-		
-		return(status_list);
+		return(new List<StageUnitStatus>(gameObject.GetComponentsInChildren<StageUnitStatus>()));
 	}
 	
 	public void Exec()
@@ -97,7 +95,7 @@ public class StagePlayer : MonoBehaviour
 		//----------
 		// タワーの状態を更新.
 		//----------
-		m_AnimatorTower.SetFloat("HP", (float)m_Tower.hp / (float)m_Tower.hpMax);
+		m_AnimatorTower.SetFloat("HP", (float)m_Tower.hp / m_Tower.hpMax);
 
 		//----------
 		// アタックマーカー.

@@ -26,11 +26,11 @@ public class StageBG : MonoBehaviour
         for (int i = 0; i < LAYER_NUM; i++)
         {
             var no = i + 1;
-            var tag = $"layer{no:D2}";
-            m_Layer[i] = new GameObject(tag).transform;
+            var layerName = $"layer{no:D2}";
+            m_Layer[i] = new GameObject(layerName).transform;
             m_Layer[i].transform.SetParent(m_BG.transform, false);
 
-            var org = bgPrefab.transform.Find(tag);
+            var org = bgPrefab.transform.Find(layerName);
             if (org == null)
             {
                 continue;

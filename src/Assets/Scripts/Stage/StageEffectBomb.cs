@@ -9,35 +9,35 @@ public class StageEffectBomb : MonoBehaviour
     public GameObject prefEffBombEnd;
 
     private CommonTimer m_Timer;
-    private GameObject m_Obj;
+    private GameObject m_EffBomb;
     private float m_BaseX;
     private float m_TargetX;
-    private float m_Cnt00;
+    private float m_Step;
 
     public void Init(float length)
     {
         m_Timer = new CommonTimer();
         m_Timer.Init(ANIM_SEC);
-        m_Cnt00 = 0;
+        m_Step = 0;
 
         m_BaseX = 0f;
         m_TargetX = length;
-        m_Obj = Util.Instantiate(prefEffBomb, new Vector3(0, 0.2f, -50f), Quaternion.identity, transform);
+        m_EffBomb = Util.Instantiate(prefEffBomb, new Vector3(0, 0.2f, -50f), Quaternion.identity, transform);
     }
 
     void Update()
     {
-        if (m_Cnt00 == 0)
+        if (m_Step == 0)
         {
             var prev = m_Timer.IsEnd();
             m_Timer.Update();
-            var pos = m_Obj.transform.position;
+            var pos = m_EffBomb.transform.position;
             pos.x = Mathf.Lerp(m_BaseX, m_TargetX, m_Timer.GetNrmSec());
-            m_Obj.transform.position = pos;
+            m_EffBomb.transform.position = pos;
 
             if (m_Timer.IsEnd() && !prev)
             {
-                m_Cnt00++;
+                m_Step++;
                 Util.DelayMethod(1.0f, () =>
                 {
                     BombEnd();
@@ -48,8 +48,8 @@ public class StageEffectBomb : MonoBehaviour
 
     private void BombEnd()
     {
-        Util.SafeDestroy(m_Obj);
-        Util.Instantiate(prefEffBombEnd, m_Obj.transform.position, Quaternion.identity, transform);
+        Util.SafeDestroy(m_EffBomb);
+        Util.Instantiate(prefEffBombEnd, m_EffBomb.transform.position, Quaternion.identity, transform);
         Util.DelaySafeDestroyGameObject(1.0f, gameObject);
     }
 }

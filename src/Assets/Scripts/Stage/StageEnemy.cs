@@ -49,8 +49,8 @@ public class StageEnemy : MonoBehaviour
     private void OnCreateUnit(int id)
     {
         var mast = MasterDBManager.GetEnemyUnitMast(id);
-        var obj = Util.Instantiate(prefUnitMover, m_Tower.transform.position + StageUtil.CalcUnitPosition(), Quaternion.identity, transform).GetComponent<StageUnitMover>();
-        obj.InitEnemy(mast);
+        var mover = Util.Instantiate(prefUnitMover, m_Tower.transform.position + StageUtil.CalcUnitPosition(), Quaternion.identity, transform).GetComponent<StageUnitMover>();
+        mover.InitEnemy(mast);
 
         if (!m_IsAppearBoss && id == m_StageMast.bossEnemyUnitID)
         {
@@ -69,7 +69,7 @@ public class StageEnemy : MonoBehaviour
 
             Util.DelaySafeDestroyGameObject(1.0f, Util.Instantiate(prefEffAppearBoss, m_Tower.transform.position, Quaternion.identity, transform));
             StageMain.AppearBoss();
-            obj.SetBoss();
+            mover.SetBoss();
         }
 
         // クリエイトされた時に図鑑に登録する事にする
@@ -79,22 +79,20 @@ public class StageEnemy : MonoBehaviour
 
     public void DestroyUnitAll()
     {
-        var obj = gameObject.GetComponentsInChildren<StageUnitMover>();
-        var len = obj.Length;
-        for (var i = 0; i < obj.Length; i++)
+        var movers = gameObject.GetComponentsInChildren<StageUnitMover>();
+        for (var i = 0; i < movers.Length; i++)
         {
-            var stageUnitStatus = obj[i].GetComponent<StageUnitStatus>();
+            var stageUnitStatus = movers[i].GetComponent<StageUnitStatus>();
             stageUnitStatus.AddDamage(int.MaxValue, false);
         }
     }
 
     public void Continue()
     {
-        var obj = gameObject.GetComponentsInChildren<StageUnitMover>();
-        var len = obj.Length;
-        for (var i = 0; i < obj.Length; i++)
+        var movers = gameObject.GetComponentsInChildren<StageUnitMover>();
+        for (var i = 0; i < movers.Length; i++)
         {
-            obj[i].SetPosition(m_Tower.transform.position.x);
+            movers[i].SetPosition(m_Tower.transform.position.x);
         }
     }
 }

@@ -111,8 +111,7 @@ public class StageMain : Singleton<StageMain>
 
             case ActMode.eActID.Exit:
                 GameCanvas.eventSystem.enabled = true;
-                var obj = Util.Instantiate(prefUIBattleStart, GameCanvas.canvas.transform, false);
-                Util.DelaySafeDestroyGameObject(3.0f, obj);
+                Util.DelaySafeDestroyGameObject(3.0f, Util.Instantiate(prefUIBattleStart, GameCanvas.canvas.transform, false));
                 break;
         }
     }
@@ -209,10 +208,10 @@ public class StageMain : Singleton<StageMain>
                 var save = SaveDataManager.GetSaveData();
                 save.DebugTimeSave();
 
-                var eval = Save(m_StageID);
+                var exp = Save(m_StageID);
 
                 m_ResultWin = Util.Instantiate(prefResultWin, GameCanvas.canvas.transform, false).GetComponent<StageUIResultWin>();
-                m_ResultWin.Init(eval, OnClickResultWin);
+                m_ResultWin.Init(exp, OnClickResultWin);
                 break;
 
             case ActMode.eActID.Check:
@@ -390,9 +389,9 @@ public class StageMain : Singleton<StageMain>
     private int Save(int stageID)
     {
         var save = SaveDataManager.GetSaveData();
-        var eval = save.ClearStage(m_StageID, SaveData.Stage.Eval.A);
+        var exp = save.ClearStage(m_StageID, SaveData.Stage.Eval.A);
         SaveDataManager.Save();
-        return eval;
+        return exp;
     }
 
     private void SetPause(bool tf)
