@@ -23,8 +23,7 @@ public static class StageUtil {
         int origin = Mathf.CeilToInt(stageMast.exp * saveData.GetStageExpRatio());
         int minimum = origin / 10;
         float rate = Mathf.Clamp(stage.clearCount, 0, 49) / 49.0f;
-        int stageExp = Mathf.CeilToInt(Mathf.Lerp(origin, minimum, rate));
-        return stageExp;
+        return Mathf.CeilToInt(Mathf.Lerp(origin, minimum, rate));
     }
 
     /// <summary>
@@ -81,9 +80,8 @@ public static class StageUtil {
     /// <param name="level">最大数レベル</param>
     public static int CalcPlayerTowerResourceMax(int level) {
         SaveData.Tower tower = SaveDataManager.GetSaveData().GetTower();
-        int resouceTop = tower.resourceMax;
-        int result = (resouceTop * 100) + ((level - 1) * (resouceTop * 50));
-        return result;
+        int resourceMaxLevel = tower.resourceMax;
+        return (resourceMaxLevel * 100) + ((level - 1) * (resourceMaxLevel * 50));
     }
 
     /// <summary>
@@ -92,8 +90,8 @@ public static class StageUtil {
     /// <param name="level">現在のレベル</param>
     public static int CalcPlayerTowerResourceUpgrade(int level) {
         SaveData.Tower tower = SaveDataManager.GetSaveData().GetTower();
-        int resouceTop = tower.resourceMax;
-        return level * (40 + (10 * (resouceTop - 1)));
+        int resourceMaxLevel = tower.resourceMax;
+        return level * (40 + (10 * (resourceMaxLevel - 1)));
     }
 
     /// <summary>

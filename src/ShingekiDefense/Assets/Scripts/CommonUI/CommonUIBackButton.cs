@@ -6,8 +6,7 @@ public class CommonUIBackButton : MonoBehaviour {
 	private UISetupObject m_UISetupBackButton;
 
 	public void Init (UnityEngine.Events.UnityAction callback) {	
-		GameObject obj = Util.Instantiate( prefUIBackButton, transform, false );
-		m_UISetupBackButton = obj.GetComponent<UISetupObject>();
+		m_UISetupBackButton = Util.Instantiate( prefUIBackButton, transform, false ).GetComponent<UISetupObject>();
 		m_UISetupBackButton.button.onClick = delegate(string value){
 			callback.Invoke();		
 		};

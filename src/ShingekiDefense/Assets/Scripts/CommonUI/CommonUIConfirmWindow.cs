@@ -32,8 +32,7 @@ public class CommonUIConfirmWindow : MonoBehaviour {
 
 		m_BG = this.gameObject.GetComponentInChildren<Image>();
 
-		GameObject obj = Util.Instantiate( prefUIWindow, this.transform, false );
-		m_UISetupWindow = obj.GetComponent<UISetupObject>();
+		m_UISetupWindow = Util.Instantiate( prefUIWindow, this.transform, false ).GetComponent<UISetupObject>();
 		m_UISetupWindow.button.onClick = delegate(string value) { OnClick( value ); };
 		m_Animator 		= m_UISetupWindow.root.GetComponent<Animator>();
 		m_TextTitle		= m_UISetupWindow.text.FindWithKey("title").GetComponent<Text>();

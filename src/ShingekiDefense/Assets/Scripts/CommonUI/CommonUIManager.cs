@@ -55,8 +55,7 @@ public class CommonUIManager : Singleton<CommonUIManager> {
 
 		self.transform.SetAsLastSibling();
 
-		GameObject obj = Util.Instantiate( self.prefConfirmWindow, self.transform, false );
-		CommonUIConfirmWindow wnd = obj.GetComponent<CommonUIConfirmWindow>();
+		CommonUIConfirmWindow wnd = Util.Instantiate( self.prefConfirmWindow, self.transform, false ).GetComponent<CommonUIConfirmWindow>();
 
 		wnd.OpenOK( title, info, delegate(){
 			wnd.Close();
@@ -80,8 +79,7 @@ public class CommonUIManager : Singleton<CommonUIManager> {
 		
 		self.transform.SetAsLastSibling();
 
-		GameObject obj = Util.Instantiate( self.prefConfirmWindow, self.transform, false );
-		CommonUIConfirmWindow wnd = obj.GetComponent<CommonUIConfirmWindow>();
+		CommonUIConfirmWindow wnd = Util.Instantiate( self.prefConfirmWindow, self.transform, false ).GetComponent<CommonUIConfirmWindow>();
 
 		wnd.OpenNoYes( title, info, delegate( bool tf ){
 			wnd.Close();
@@ -119,8 +117,7 @@ public class CommonUIManager : Singleton<CommonUIManager> {
 
 		self.transform.SetAsLastSibling();
 
-		GameObject obj = Util.Instantiate( self.prefNoticeWindow, self.transform, false );
-		CommonUINoticeWindow wnd = obj.GetComponent<CommonUINoticeWindow>();
+		CommonUINoticeWindow wnd = Util.Instantiate( self.prefNoticeWindow, self.transform, false ).GetComponent<CommonUINoticeWindow>();
 		wnd.Open( title, info, callback );
 
 		self.m_NoticeWindow = wnd;

@@ -28,8 +28,7 @@ public class CommonUINoticeWindow : MonoBehaviour {
 		m_BG = this.gameObject.GetComponentInChildren<Image>();
 		m_Button = this.gameObject.GetComponentInChildren<Button>();
 
-		GameObject obj = Util.Instantiate( prefUIWindow, this.transform, false );
-		m_UISetupWindow = obj.GetComponent<UISetupObject>();
+		m_UISetupWindow = Util.Instantiate( prefUIWindow, this.transform, false ).GetComponent<UISetupObject>();
 		m_Animator 		= m_UISetupWindow.root.GetComponent<Animator>();
 		m_TextTitle		= m_UISetupWindow.text.FindWithKey("title").GetComponent<Text>();
 		m_TextInfo		= m_UISetupWindow.text.FindWithKey("info").GetComponent<Text>();
@@ -55,8 +54,7 @@ public class CommonUINoticeWindow : MonoBehaviour {
 	}
 
 	public bool IsOpen(){
-		bool open = (m_BG.enabled == true);
-		return open;
+		return (m_BG.enabled == true);
 	}
 
 	private void Close(){

@@ -19,11 +19,11 @@ public class StageSelectButton : MonoBehaviour {
 
         GameObject star = root.transform.Find("star").gameObject;
         star.SetActive(true);
-        bool clear = (int)stage.eval > 0;
-        bool perfect = (int)stage.eval > 1;
-        if (clear) {
+        bool isUnlocked = stage.eval > SaveData.Stage.Eval.None;
+        bool isCleared = stage.eval > SaveData.Stage.Eval.Unrated;
+        if (isUnlocked) {
             // クリア済みステージ
-            root.transform.Find("clear").gameObject.SetActive(perfect);
+            root.transform.Find("clear").gameObject.SetActive(isCleared);
             star.transform.Find("star00").gameObject.SetActive(false);
             star.transform.Find("star01").gameObject.SetActive(false);
             star.transform.Find("star02").gameObject.SetActive(false);
