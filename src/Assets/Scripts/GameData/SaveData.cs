@@ -885,7 +885,7 @@ public class SaveData
             --lv;
             int maxLv = LEVEL_CAP - 1;
             var mast = MasterDBManager.GetPlayerUnitMast(m_ID);
-            return Mathf.FloorToInt(mast.accumExp * ((float)(lv * lv) / (float)(maxLv * maxLv)));
+            return Mathf.FloorToInt(mast.accumExp * ((float)(lv * lv) / (maxLv * maxLv)));
         }
 
         public bool IsLevelMax()
